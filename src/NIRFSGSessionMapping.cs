@@ -1,0 +1,17 @@
+using System;
+namespace NationalInstruments.PinMapFramework
+{
+    [Serializable]
+    internal class NIRFSGSessionMapping : InstrumentNameAndSessionMapping
+    {
+        /// <summary>
+        /// Registers the session under the "niRFSG" type and passes "Out" as the direction
+        /// argument, unlike the RFmx mapping's "In".
+        /// </summary>
+        public NIRFSGSessionMapping(string instrumentName, ulong session, AlarmInfo alarmInfo) : base(instrumentName, session, alarmInfo) { }
+        public override void ApplyToChannelMap(ChannelMap channelMap)
+        {
+            channelMap.SetInstrumentSession(InstrumentName, "niRFSG", "Out", Session, RegisteredAlarmInfo);
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using System;
+namespace NationalInstruments.PinMapFramework
+{
+    [Serializable]
+    internal class NIRFmxSessionMapping : InstrumentNameAndSessionMapping
+    {
+        /// <summary>
+        /// Registers the session under the "niRFmx" type with "In" as the direction argument, the
+        /// only mapping here that passes "In".
+        /// </summary>
+        public NIRFmxSessionMapping(string instrumentName, ulong session, AlarmInfo alarmInfo) : base(instrumentName, session, alarmInfo) { }
+        public override void ApplyToChannelMap(ChannelMap channelMap)
+        {
+            channelMap.SetInstrumentSession(InstrumentName, "niRFmx", "In", Session, RegisteredAlarmInfo);
+        }
+    }
+}
