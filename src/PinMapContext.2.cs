@@ -825,7 +825,7 @@ namespace NationalInstruments.PinMapFramework
             List<UInt64> virtualDeviceSessionList = new List<UInt64>();
             List<string> routeNamesList = new List<string>();
 
-            VerifyPinNameParameterIsInContext(pin);
+            VerifyPinNameParameterIsInContext(pin, nameof(pin));
 
             // The three outputs are index-aligned, one entry per site in Sites order. Each site
             // gets its own single-site context for use with its route.

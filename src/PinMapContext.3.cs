@@ -82,8 +82,8 @@ namespace NationalInstruments.PinMapFramework
                 instrumentName: instrumentName,
                 channelGroupId: channelGroupId,
                 sessionData: sessionData,
-                sessionProvider: CreateInvalidChannelGroupException,
-                sessionCreator: CreateChannelGroupNotInContextException);
+                channelGroupMissingExceptionProvider: CreateInvalidChannelGroupException,
+                channelGroupNotInContextExceptionProvider: CreateChannelGroupNotInContextException);
         }
 
         /// <summary>
@@ -140,9 +140,9 @@ namespace NationalInstruments.PinMapFramework
                 instrumentName: instrumentName,
                 channelGroupId: cid,
                 sessionData: session,
-                sessionProvider: CreateInvalidChannelInInstrumentException,
-                sessionCreator: CreateChannelNotInContextException,
-                dcPowerLegacyAlarmInfo: alarmInfo);
+                channelGroupMissingExceptionProvider: CreateInvalidChannelInInstrumentException,
+                channelGroupNotInContextExceptionProvider: CreateChannelNotInContextException,
+                alarmInfo: alarmInfo);
         }
 
         /// <summary>

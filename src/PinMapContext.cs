@@ -1155,7 +1155,7 @@ namespace NationalInstruments.PinMapFramework
       {
          // A null instrumentTypeId means no instrument-type filter is applied when mapping pins to
          // sites.
-         return new PinDataExtractorFor1DSourceData<double>(instrumentTypeId: null, pinMapContext: this, data, pins, pin).ExtractPinData();
+         return new PinDataExtractorFor1DSourceData<double>(instrumentTypeId: null, context: this, data, pins, pin).ExtractPinData();
       }
 
       /// <summary>
@@ -1176,7 +1176,7 @@ namespace NationalInstruments.PinMapFramework
       /// </exception>
       public bool[] ExtractPinData(bool[] data, string[] pins, string pin)
       {
-         return new PinDataExtractorFor1DSourceData<bool>(instrumentTypeId: null, pinMapContext: this, data, pins, pin).ExtractPinData();
+         return new PinDataExtractorFor1DSourceData<bool>(instrumentTypeId: null, context: this, data, pins, pin).ExtractPinData();
       }
 
       /// <summary>
@@ -1197,7 +1197,7 @@ namespace NationalInstruments.PinMapFramework
       /// </exception>
       public double[] ExtractPinData(double[][] data, string[] pins, string pin)
       {
-         return new PinDataExtractorForJaggedSourceData<double>(instrumentTypeId: null, pinMapContext: this, data, pins, pin).ExtractPinData();
+         return new PinDataExtractorForJaggedSourceData<double>(instrumentTypeId: null, context: this, data, pins, pin).ExtractPinData();
       }
 
       /// <summary>
@@ -1218,7 +1218,7 @@ namespace NationalInstruments.PinMapFramework
       /// </exception>
       public bool[] ExtractPinData(bool[][] data, string[] pins, string pin)
       {
-         return new PinDataExtractorForJaggedSourceData<bool>(instrumentTypeId: null, pinMapContext: this, data, pins, pin).ExtractPinData();
+         return new PinDataExtractorForJaggedSourceData<bool>(instrumentTypeId: null, context: this, data, pins, pin).ExtractPinData();
       }
 
       /// <summary>
@@ -1239,7 +1239,7 @@ namespace NationalInstruments.PinMapFramework
       /// </exception>
       public double[] ExtractPinData(double[,] data, string[] pins, string pin)
       {
-         return new PinDataExtractorFor2DSourceData<double>(instrumentTypeId: null, pinMapContext: this, data, pins, pin).ExtractPinData();
+         return new PinDataExtractorFor2DSourceData<double>(instrumentTypeId: null, context: this, data, pins, pin).ExtractPinData();
       }
 
       /// <summary>
@@ -1260,7 +1260,7 @@ namespace NationalInstruments.PinMapFramework
       /// </exception>
       public bool[] ExtractPinData(bool[,] data, string[] pins, string pin)
       {
-         return new PinDataExtractorFor2DSourceData<bool>(instrumentTypeId: null, pinMapContext: this, data, pins, pin).ExtractPinData();
+         return new PinDataExtractorFor2DSourceData<bool>(instrumentTypeId: null, context: this, data, pins, pin).ExtractPinData();
       }
 
       /// <summary>

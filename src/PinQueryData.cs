@@ -103,7 +103,7 @@ namespace NationalInstruments.PinMapFramework
             PinMapContext pinMapContext,
             string instrumentTypeId,
             IList<string> pinNames,
-            bool requireSession)
+            bool requireSession = true)
             where T : PinQueryData, new()
         {
             PinQueryData pinQueryData;
