@@ -7,56 +7,6 @@ namespace NationalInstruments.PinMapFramework
     public interface IPinMapContext
     {
         /// <summary>
-        /// Returns a dictionary in which the key is the session value and the value in the dictionary is an instance of Ivi.Driver.IIviSession.
-        /// </summary>
-        System.Collections.Generic.IDictionary<ulong, object> NIDCPowerDotNetSessions { get; }
-
-        /// <summary>
-        /// Returns a dictionary in which the key is the session value and the value in the dictionary is an instance of Ivi.Driver.IIviSession.
-        /// </summary>
-        System.Collections.Generic.IDictionary<ulong, object> NIRfsaDotNetSessions { get; }
-
-        /// <summary>
-        /// Returns a dictionary in which the key is the session value and the value in the dictionary is an instance of Ivi.Driver.IIviSession.
-        /// </summary>
-        System.Collections.Generic.IDictionary<ulong, object> NIRfsgDotNetSessions { get; }
-
-        /// <summary>
-        /// Returns a dictionary in which the key is the session value and the value in the dictionary is an instance of Ivi.Driver.IIviSession.
-        /// </summary>
-        System.Collections.Generic.IDictionary<ulong, object> NIDigitalPatternDotNetSessions { get; }
-
-        /// <summary>
-        /// Returns a dictionary in which the key is the session value and the value in the dictionary is an instance of Ivi.Driver.IIviSession.
-        /// </summary>
-        System.Collections.Generic.IDictionary<ulong, object> NIRfmxDotNetSessions { get; }
-
-        /// <summary>
-        /// Returns a dictionary in which the key is the session value and the value in the dictionary is an instance of Ivi.Driver.IIviSession.
-        /// </summary>
-        System.Collections.Generic.IDictionary<ulong, object> NIRfpmDotNetSessions { get; }
-
-        /// <summary>
-        /// Returns a dictionary in which the key is the session value and the value in the dictionary is an instance of Ivi.Driver.IIviSession.
-        /// </summary>
-        System.Collections.Generic.IDictionary<ulong, object> NIDmmDotNetSessions { get; }
-
-        /// <summary>
-        /// Returns a dictionary in which the key is the session value and the value in the dictionary is an instance of Ivi.Driver.IIviSession.
-        /// </summary>
-        System.Collections.Generic.IDictionary<ulong, object> NIScopeDotNetSessions { get; }
-
-        /// <summary>
-        /// Returns a dictionary in which the key is the session value and the value in the dictionary is an instance of Ivi.Driver.IIviSession.
-        /// </summary>
-        System.Collections.Generic.IDictionary<ulong, object> NIFGenDotNetSessions { get; }
-
-        /// <summary>
-        /// Returns a dictionary in which the key is the session value and the value in the dictionary is an instance of Ivi.Driver.IIviSession.
-        /// </summary>
-        System.Collections.Generic.IDictionary<ulong, object> NIRelayDriverDotNetSessions { get; }
-
-        /// <summary>
         /// Gets the alarms interface of the context's instruments.
         /// </summary>
         IAlarmsInterface AlarmsInterface { get; }

@@ -15,6 +15,25 @@ namespace NationalInstruments.PinMapFramework
       /// </summary>
       internal PinMapContextState State { get; private set; }
 
+      /// <summary>
+      /// Creates a context from the pin map file that the arguments' DigitalPatternProjectFiles
+      /// name as the active pin map.
+      /// </summary>
+      /// <param name="creationArguments">The sites, pins, relays and collaborators of the context.</param>
+      /// <exception cref="PinMapException">The pin map file is missing or not valid.</exception>
+      public static IPinMapContext CreatePinMapContext(PinMapContextCreationArguments creationArguments)
+      {
+         string path = creationArguments.DigitalPatternProjectFiles?.ActivePinMapFilePath;
+         try
+         {
+            return new PinMapContext(new ChannelMap(path), creationArguments);
+         }
+         catch (System.IO.FileNotFoundException exception)
+         {
+            throw new PinMapException($"{exception.Message} {path}", exception);
+         }
+      }
+
       internal PinMapContext(ChannelMap channelMap, PinMapContextCreationArguments creationArguments)
       {
          Initialize(
