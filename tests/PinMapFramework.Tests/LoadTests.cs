@@ -12,7 +12,7 @@ namespace NationalInstruments.PinMapFramework.Tests
             IPinMapContext context = TestPinMaps.Create();
 
             Assert.Equal(new[] { 0, 1 }, context.SiteNumbers);
-            context.GetPinNames(null, null, out string[] dutPinNames, out string[] systemPinNames);
+            context.GetPinNames(string.Empty, string.Empty, out string[] dutPinNames, out string[] systemPinNames);
             Assert.Equal(new[] { "VDD", "VCC", "IO0", "IO1", "AIn", "MuxPin", "SwPin" }, dutPinNames);
             Assert.Equal(new[] { "SysRef" }, systemPinNames);
             context.GetRelayNames(out string[] siteRelayNames, out string[] systemRelayNames);
@@ -42,8 +42,8 @@ namespace NationalInstruments.PinMapFramework.Tests
 
             var exception = Assert.Throws<PinMapException>(() => TestPinMaps.Create(path));
 
-            Assert.Equal(19, exception.LineNumber);
-            Assert.Contains("19", exception.Message);
+            Assert.Equal(20, exception.LineNumber);
+            Assert.Contains("20", exception.Message);
         }
 
         [Fact]
