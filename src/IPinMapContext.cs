@@ -1400,5 +1400,15 @@ namespace NationalInstruments.PinMapFramework
         /// Gets per-pin signal data published from system, in string.
         /// </summary>
         string[] GetInputDataString(string pin, string inputDataId);
+
+        /// <summary>
+        /// Takes a snapshot of the sessions, alarm registrations, global data and site data of this context's pin map.
+        /// </summary>
+        ChannelMapRuntimeState GetRuntimeState();
+
+        /// <summary>
+        /// Puts back the sessions, then the global and site data, of a snapshot taken from a context of the same pin map.
+        /// </summary>
+        void ApplyRuntimeState(ChannelMapRuntimeState runtimeState);
     }
 }

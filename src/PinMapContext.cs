@@ -672,6 +672,42 @@ namespace NationalInstruments.PinMapFramework
       }
 
       /// <summary>
+      /// Takes a snapshot of the sessions, alarm registrations, global data and site data of this
+      /// context's pin map, to be applied to a context created again from the same pin map.
+      /// </summary>
+      public ChannelMapRuntimeState GetRuntimeState()
+      {
+         return new ChannelMapRuntimeState(State.ChannelMap);
+      }
+
+      /// <summary>
+      /// Puts back the sessions of a snapshot taken with <see cref="GetRuntimeState"/>, then its
+      /// global and site data.
+      /// </summary>
+      /// <param name="runtimeState">A snapshot of a context created from the same pin map.</param>
+      public void ApplyRuntimeState(ChannelMapRuntimeState runtimeState)
+      {
+         var channelMap = State.ChannelMap;
+         foreach (var mapping in runtimeState.GetAllInstrumentSessionMappings)
+         {
+            mapping.ApplyToChannelMap(channelMap);
+         }
+
+         foreach (var globalData in runtimeState.GlobalDataDictionary)
+         {
+            channelMap.GlobalDataDictionary[globalData.Key] = globalData.Value;
+         }
+
+         lock (channelMap.SiteDataDictionary)
+         {
+            foreach (var siteData in runtimeState.SiteDataDictionary)
+            {
+               channelMap.SiteDataDictionary[siteData.Key] = siteData.Value;
+            }
+         }
+      }
+
+      /// <summary>
       /// This function returns the pin names that connect to an instrument type and support a
       /// functional capability out of the provided pin names. The creation of the channel in the instrumentTypeId
       /// must also set the capabilities correctly. Also this is not an efficient operation because
