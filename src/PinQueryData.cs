@@ -113,12 +113,13 @@ namespace NationalInstruments.PinMapFramework
             lock (channelMap)
             {
                 // The cache key is the instrument type, the sites and the pin names. A hit returns
-                // a shared instance, so callers must not change its lists.
+                // a shared instance, so callers must not change its lists. A hit of a less derived
+                // query type than T is built again as T and replaces the cached one.
                 if (channelMap.TryGetCachedPinQueryData(
                     instrumentTypeId, 
                     pinMapContext.SiteNumbers, 
                     pinNames, 
-                    out pinQueryData))
+                    out pinQueryData) && pinQueryData is T)
                 {
                     return pinQueryData;
                 }
