@@ -49,7 +49,10 @@ namespace NationalInstruments.PinMapFramework
         /// <summary>Gets the names of all site relays and system relays.</summary>
         public IList<string> RelayNames { get; }
 
-        internal IAlarmsInterface AlarmsInterface { get; } = new AlarmsInterface(new InMemoryLowLevelAlarmsAccessor());
+        internal IAlarmsInterface AlarmsInterface { get; }
+
+        /// <summary>Gets the low-level alarm accessor (the in-memory stand-in) under AlarmsInterface.</summary>
+        internal InMemoryLowLevelAlarmsAccessor AlarmsAccessor { get; } = new InMemoryLowLevelAlarmsAccessor();
 
         internal ConcurrentDictionary<string, object> GlobalDataDictionary { get; } = new ConcurrentDictionary<string, object>();
 
@@ -97,6 +100,7 @@ namespace NationalInstruments.PinMapFramework
         internal ChannelMap(string path, IPinMapObjectCreator objectCreator)
         {
             State = new ChannelMapState();
+            AlarmsInterface = new AlarmsInterface(AlarmsAccessor);
             Path = path;
             PinDefinitions = new PinDefinitions(path, objectCreator);
             RelayDefinitions = new RelayDefinitions(path, objectCreator);

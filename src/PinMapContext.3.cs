@@ -124,14 +124,11 @@ namespace NationalInstruments.PinMapFramework
         /// <param name="alarmSession">Alarm session.</param>
         public void SetNIDCPowerSession(string instrumentName, string channelId, ulong session, string[] alarmNames, ulong alarmSession)
         {
-            // The alarm session is recorded for this session even when it is 0, so a later call
-            // with no alarm overwrites any alarm session stored for the same session value.
             var alarmSessions = State.ChannelMap.NIDCPowerAlarmSessions;
             // An alarm session of 0 means no alarm, so no AlarmInfo is built and null is passed on
             // as the legacy alarm info.
             var alarmInfo = (alarmSession != 0) ? 
                 new AlarmInfo(alarmSession, alarmNames, alarmSessions) : null;
-            alarmSessions[session] = alarmSession;
             // Single-channel instruments are registered under an empty channel group id, so null
             // is mapped to the same key.
             var cid = channelId ?? ""; // convert null into an empty string
@@ -143,6 +140,11 @@ namespace NationalInstruments.PinMapFramework
                 channelGroupMissingExceptionProvider: CreateInvalidChannelInInstrumentException,
                 channelGroupNotInContextExceptionProvider: CreateChannelNotInContextException,
                 alarmInfo: alarmInfo);
+            // The alarm session is recorded for this session even when it is 0, so a later call
+            // with no alarm overwrites any alarm session stored for the same session value. It is
+            // recorded after the channel group drops the mapping of the session it replaces, which
+            // may be this same session value.
+            alarmSessions[session] = alarmSession;
         }
 
         /// <summary>
