@@ -113,12 +113,15 @@ namespace NationalInstruments.PinMapFramework
             lock (channelMap)
             {
                 // The cache key is the instrument type, the sites and the pin names. A hit returns
-                // a shared instance, so callers must not change its lists.
+                // a shared instance, so callers must not change its lists. It is used only when it
+                // was built as the same kind of query, with the same session check.
                 if (channelMap.TryGetCachedPinQueryData(
                     instrumentTypeId, 
                     pinMapContext.SiteNumbers, 
                     pinNames, 
-                    out pinQueryData))
+                    out pinQueryData)
+                    && pinQueryData.GetType() == typeof(T)
+                    && pinQueryData.NeedToVerifyChannelGroupTypeInformation == (instrumentTypeId != null && requireSession))
                 {
                     return pinQueryData;
                 }
