@@ -52,6 +52,9 @@ namespace NationalInstruments.PinMapFramework.Tests
             Assert.Equal("3", channel);
             Assert.Equal(new[] { 1 }, context.GetPinMapContextWithSites(new[] { 1 }).SiteNumbers);
             Assert.Equal(TestPinMaps.TwoSitesPath, siteContexts[0].PinMapPath);
+            var exception = Assert.Throws<PinMapArgumentException>(() => siteContexts[0].GetPinMapContextWithSites(new[] { 0, 1 }));
+            Assert.Equal("siteNumbers", exception.ParameterName);
+            Assert.Contains("1", exception.Message);
         }
 
         [Fact]
@@ -74,6 +77,12 @@ namespace NationalInstruments.PinMapFramework.Tests
             Assert.Equal("site0/IO0,site0/IO1,site1/IO0,site1/IO1", digitalChannelList);
             Assert.Equal("site0, site1", siteList);
             Assert.Equal(new[] { 31UL }, context.GetNIDmmSessions("MuxPin"));
+            context.SetSwitchSession("MyMultiplexer", "Mux1", "mux session");
+            context.GetSwitchSessions("MyMultiplexer", "MuxPin", out _, out object[] muxSessions, out string[] muxRoutes);
+            Assert.Equal(new object[] { "mux session", "mux session" }, muxSessions);
+            Assert.Equal(new[] { "MuxRoute0", "MuxRoute1" }, muxRoutes);
+            Assert.Equal(new[] { "DAQTask1" }, context.GetNIDAQmxTaskNames("AI", out string[] taskChannelLists));
+            Assert.Equal(new[] { "PXI1Slot5/ai0,PXI1Slot5/ai1" }, taskChannelLists);
             context.GetNIDAQmxTask("AIn", out object gotTask, out string daqChannelList);
             Assert.Same(task, gotTask);
             Assert.Equal("PXI1Slot5/ai0,PXI1Slot5/ai1", daqChannelList);
@@ -124,6 +133,17 @@ namespace NationalInstruments.PinMapFramework.Tests
             context.GetRelayDriverSessionsFromRelays(new[] { "SiteRelay1" }, new[] { (int)NISwitchRelayAction.Open }, out openSessions, out openRelays, out closedSessions, out _);
             Assert.Equal(new[] { "K0,K1" }, openRelays);
             Assert.Empty(closedSessions);
+
+            context.GetRelayDriverNamesAndNISwitchRelayNamesForRelays(new[] { "AllRelays" }, out string[] driverNames, out relayNames, out string[] siteRelayLists);
+            Assert.Equal(new[] { "RelayDriver1" }, driverNames);
+            Assert.Equal(new[] { "K0,K1,K2" }, relayNames);
+            Assert.Equal(new[] { "site0/SiteRelay1,site1/SiteRelay1,SysRelay1" }, siteRelayLists);
+            IPinMapContext siteOne = context.GetSitePinMapContexts()[1];
+            siteOne.GetNIRelayDriverSession("SiteRelay1", out ulong siteOneSession, out string siteOneRelayNames);
+            Assert.Equal(41UL, siteOneSession);
+            Assert.Equal("K1", siteOneRelayNames);
+            var exception = Assert.Throws<PinMapArgumentException>(() => context.GetNIRelayDriverSessions(new[] { "NoSuchRelay" }, out _, out _));
+            Assert.Equal("relays", exception.ParameterName);
         }
 
         [Theory]
