@@ -194,7 +194,9 @@ public partial class PinMapContext : IPinMapContext
                 // group.
                 return Data[channelGroupIndex];
             }
-            return Data[channelIndex];
+            // The flat array holds the channel groups one after another, so the channel index is
+            // offset by the channels of the groups before this one.
+            return Data[PinQueryData.GetInstrumentOrder(out _).Take(channelGroupIndex).Sum(group => PinQueryData.GetUniqueChannelPins(group).Count) + channelIndex];
         }
     }
 

@@ -115,13 +115,16 @@ namespace NationalInstruments.PinMapFramework
         Close,
     }
 
-    /// <summary>Which port of a connection's de-embedding data faces the DUT.</summary>
+    /// <summary>
+    /// Which port of a connection's de-embedding data faces the DUT. The values are the NI-RFPM
+    /// driver's, which the RFPM accessors hand on as they are.
+    /// </summary>
     public enum DeembeddingOrientation
     {
         /// <summary>Port 1 faces the DUT.</summary>
-        Port1TowardDUT,
+        Port1TowardDUT = 1,
         /// <summary>Port 2 faces the DUT.</summary>
-        Port2TowardDUT,
+        Port2TowardDUT = 2,
     }
 
     /// <summary>The error codes that ReportError takes.</summary>
