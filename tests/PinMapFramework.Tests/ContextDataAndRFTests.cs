@@ -129,6 +129,22 @@ namespace NationalInstruments.PinMapFramework.Tests
         }
 
         [Fact]
+        public void Waveforms_PerSiteToPerInstrumentAndBack_KeepEachSitesWaveform()
+        {
+            IPinMapContext context = TestPinMaps.Create();
+            context.SetNIDigitalPatternSession("Digital1", 1);
+            var pins = new[] { "IO0", "IO1" };
+            var perSite = new uint[,] { { 1, 2, 3 }, { 4, 5, 6 } };
+
+            uint[,,] perInstrument = context.PerSiteToPerInstrumentWaveforms(pins, perSite);
+            uint[][][] perInstrumentJagged = context.PerSiteToPerInstrumentWaveforms(pins, new[] { new uint[] { 1, 2, 3 }, new uint[] { 4, 5, 6 } });
+
+            Assert.Equal(new uint[] { 4, 5, 6 }, new[] { perInstrument[0, 1, 0], perInstrument[0, 1, 1], perInstrument[0, 1, 2] });
+            Assert.Equal(perSite, context.PerInstrumentToPerSiteWaveforms(pins, perInstrument));
+            Assert.Equal(new[] { new uint[] { 1, 2, 3 }, new uint[] { 4, 5, 6 } }, context.PerInstrumentToPerSiteWaveforms(pins, perInstrumentJagged));
+        }
+
+        [Fact]
         public void PerInstrumentToPerSiteData_WrongSizeOrPinOutsideTheList_ThrowsPinMapArgumentException()
         {
             IPinMapContext context = TestPinMaps.Create();
