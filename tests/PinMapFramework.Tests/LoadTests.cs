@@ -18,6 +18,7 @@ namespace NationalInstruments.PinMapFramework.Tests
             context.GetRelayNames(out string[] siteRelayNames, out string[] systemRelayNames);
             Assert.Equal(new[] { "SiteRelay1" }, siteRelayNames);
             Assert.Equal(new[] { "SysRelay1" }, systemRelayNames);
+            Assert.Equal(new[] { "DCPower1/0,DCPower1/1,DCPower1/2,DCPower1/3" }, context.GetNIDCPowerResourceStrings());
             Assert.Equal(new[] { "Digital1" }, context.GetNIDigitalPatternInstrumentNames());
             Assert.Equal(new[] { "DMM1" }, context.GetNIDmmInstrumentNames());
             Assert.Equal(new[] { "RelayDriver1" }, context.GetNIRelayDriverModuleNames());
