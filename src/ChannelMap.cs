@@ -178,7 +178,7 @@ namespace NationalInstruments.PinMapFramework
         {
             var names = pinNames.ToList();
             systemPinNames = names.Where(PinDefinitions.ContainsSystemPin).ToList();
-            dutPinNames = names.Except(systemPinNames).ToList();
+            dutPinNames = names.Where(name => !PinDefinitions.ContainsSystemPin(name)).ToList();
         }
 
         /// <summary>Connects a DUT pin directly to a channel.</summary>
