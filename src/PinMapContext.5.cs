@@ -321,9 +321,7 @@ namespace NationalInstruments.PinMapFramework
       for (var channelIndex = 0; channelIndex < numberOfTaskChannels; channelIndex++)
       {
         getChannelPinIndexAndSiteIndex(channelIndex, out var pinIndex, out var siteIndex);
-        // Data is indexed by pin first and then by site, even though the parameter name lists site
-        // first.
-        T[] dataRow = pinIndex == -1 ? idleValueArray : samplesPerSitePerPin[pinIndex][siteIndex];
+        T[] dataRow = pinIndex == -1 ? idleValueArray : samplesPerSitePerPin[siteIndex][pinIndex];
         CopyRowTo2DArray(taskData, channelIndex, dataRow);
       }
       return taskData;

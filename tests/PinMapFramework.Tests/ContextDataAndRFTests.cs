@@ -190,6 +190,39 @@ namespace NationalInstruments.PinMapFramework.Tests
 #pragma warning restore CS0618
         }
 
+        [Fact]
+        public void CreatePerSiteMultisiteDataForDAQmxAnalogOutput_TwoSitesTwoPins_EachChannelGetsItsSiteAndPinRow()
+        {
+            string path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".pinmap");
+            File.WriteAllText(path, """
+                <?xml version="1.0" encoding="utf-8"?>
+                <PinMap schemaVersion="1.7" xmlns="http://www.ni.com/TestStand/SemiconductorModule/PinMap.xsd">
+                  <Instruments>
+                    <NIDAQmxTask name="TaskA" taskType="AO" channelList="Dev1/ao0:2" />
+                    <NIDAQmxTask name="TaskB" taskType="AO" channelList="Dev2/ao0:1" />
+                  </Instruments>
+                  <Pins><DUTPin name="AOP" /><DUTPin name="AOQ" /></Pins>
+                  <Sites><Site siteNumber="1" /><Site siteNumber="3" /></Sites>
+                  <Connections>
+                    <Connection pin="AOP" siteNumber="1" instrument="TaskA" channel="Dev1/ao0" />
+                    <Connection pin="AOQ" siteNumber="3" instrument="TaskA" channel="Dev1/ao1" />
+                    <Connection pin="AOQ" siteNumber="1" instrument="TaskA" channel="Dev1/ao2" />
+                    <Connection pin="AOP" siteNumber="3" instrument="TaskB" channel="Dev2/ao1" />
+                  </Connections>
+                </PinMap>
+                """);
+            IPinMapContext context = TestPinMaps.Create(path, siteNumbers: new[] { 1, 3 });
+            context.SetNIDAQmxTask("TaskA", new object());
+            context.SetNIDAQmxTask("TaskB", new object());
+
+            double[][,] perPin = context.CreatePerSiteMultisiteDataForDAQmxAnalogOutputMultipleTask(
+                new[] { new[] { new[] { 11.0 }, new[] { 12.0 } }, new[] { new[] { 31.0 }, new[] { 32.0 } } }, new[] { "AOP", "AOQ" }, 0.0);
+            double[][,] onePin = context.CreatePerSiteMultisiteDataForDAQmxAnalogOutputMultipleTask(new[] { new[] { 21.0 }, new[] { 23.0 } }, "AOP", 0.0);
+
+            Assert.Equal(new[] { new[,] { { 11.0 }, { 32.0 }, { 12.0 } }, new[,] { { 0.0 }, { 31.0 } } }, perPin);
+            Assert.Equal(new[] { new[,] { { 21.0 }, { 0.0 }, { 0.0 } }, new[,] { { 0.0 }, { 23.0 } } }, onePin);
+        }
+
         // Job 9: specs.
 
         [Fact]
