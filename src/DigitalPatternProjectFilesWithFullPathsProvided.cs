@@ -34,7 +34,7 @@ public class DigitalPatternProjectFilesWithFullPathsProvided : DigitalPatternPro
         ActiveLevelsFilePath = LevelsFilePaths.FirstOrDefault();
         ActiveTimingFilePath = TimingFilePaths.FirstOrDefault();
         // Relative paths are taken from the folder of the active pin map file.
-        string projectFolder = activePinMapFilePath == null ? string.Empty : Path.GetDirectoryName(activePinMapFilePath);
+        string projectFolder = activePinMapFilePath == null ? string.Empty : Path.GetDirectoryName(Path.GetFullPath(activePinMapFilePath));
         AllFilePaths = PinMapFilePaths.Concat(SpecificationsFilePaths).Concat(LevelsFilePaths).Concat(TimingFilePaths).Concat(PatternFilePaths)
             .Concat(SourceWaveformFilePaths).Concat(CaptureWaveformFilePaths)
             .Select(filePath => new DigitalPatternProjectFilePath(Path.GetRelativePath(projectFolder, filePath), filePath)).ToList();

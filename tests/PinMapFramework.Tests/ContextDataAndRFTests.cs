@@ -339,6 +339,19 @@ namespace NationalInstruments.PinMapFramework.Tests
             Assert.Empty(context.GetDigitalPatternProjectSourceWaveformFilePaths());
             Assert.Equal(new[] { waveform }, context.GetDigitalPatternProjectCaptureWaveformFilePaths());
             Assert.Equal(new[] { pattern }, context.GetSitePinMapContexts()[0].DigitalPatternProjectPatternFilePaths);
+
+            string workingFolder = Directory.GetCurrentDirectory();
+            Directory.SetCurrentDirectory(folder);
+            try
+            {
+                IPinMapContext bareName = TestPinMaps.Create("TwoSites.pinmap");
+                bareName.GetPinNames("", "", out string[] dutPinNames, out _);
+                Assert.Contains("VDD", dutPinNames);
+            }
+            finally
+            {
+                Directory.SetCurrentDirectory(workingFolder);
+            }
         }
 
         // Job 14: the Report* calls.
