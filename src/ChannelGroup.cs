@@ -250,8 +250,8 @@ public class ChannelGroup
             Instrument = originalCopy.Instrument;
             Id = originalCopy.Id;
             Channels = new Dictionary<string, Channel>(originalCopy.Channels);
-            // The custom model-based type ID set is not copied and starts empty in the new state.
             SessionDataDictionary = new SortedDictionary<string, SessionData>(originalCopy.SessionDataDictionary);
+            TypeIdsAddedForCustomModelBasedInstruments = new HashSet<string>(originalCopy.TypeIdsAddedForCustomModelBasedInstruments);
         }
 
         internal void SetChannels(Dictionary<string, Channel> channels)

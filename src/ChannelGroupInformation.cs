@@ -111,7 +111,7 @@ public class ChannelGroupInformation
         // Sorted by channel id as a string, so "10" comes before "2". The null check below never
         // fires, since SelectMany never returns null.
         var indiChannelInfo = mChannelGroupElements.
-            SelectMany(element => element.GetIndividualChannelInfo()).OrderBy(channelInformation => channelInformation.ChannelId);
+            SelectMany(element => element.GetIndividualChannelInfo() ?? new List<IndividualChannelInformation>()).OrderBy(channelInformation => channelInformation.ChannelId);
 
         if (indiChannelInfo == null)
         {
@@ -123,8 +123,8 @@ public class ChannelGroupInformation
 
     private IList<string> GetChannelIds()
     {
-        // SelectMany throws if an element added with null ChannelIds is present.
-        return mChannelGroupElements.SelectMany(element => element.ChannelIds).ToList();
+        // An element added with null ChannelIds counts as empty.
+        return mChannelGroupElements.SelectMany(element => element.ChannelIds ?? new List<string>()).ToList();
     }
 
     private readonly List<ChannelGroupInformationElement> mChannelGroupElements = new List<ChannelGroupInformationElement>();

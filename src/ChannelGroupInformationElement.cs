@@ -67,8 +67,8 @@ namespace NationalInstruments.PinMapFramework
         }
 
         /// <summary>
-        /// Duplicates are rejected only when a channel count is known; a count of zero or less
-        /// skips that check.
+        /// Duplicates and out-of-range ids are rejected only when a channel count is known; a count
+        /// of zero or less skips both checks.
         /// </summary>
         private void ValidateChannelIds(int instrumentNumberOfChannels)
         {
@@ -78,15 +78,10 @@ namespace NationalInstruments.PinMapFramework
             if (instrumentNumberOfChannels > 0)
             {
                 ThrowExceptionIfDuplicateChannelIds();
+                ThrowExceptionIfAnyChannelIdIsGreaterThanInstrumentMaximum(instrumentNumberOfChannels);
             }
-
-            ThrowExceptionIfAnyChannelIdIsGreaterThanInstrumentMaximum(instrumentNumberOfChannels);
         }
 
-        /// <summary>
-        /// With a channel count of zero or less, any parsed id is at least that count, so a
-        /// non-null id list always throws here.
-        /// </summary>
         private void ThrowExceptionIfAnyChannelIdIsGreaterThanInstrumentMaximum(int instrumentNumberOfChannels)
         {
             if (ChannelIds != null)

@@ -3,6 +3,7 @@ using NationalInstruments.PinMapFramework.InstrumentLibrary.ATML;
 
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace NationalInstruments.PinMapFramework
 {
@@ -48,18 +49,17 @@ namespace NationalInstruments.PinMapFramework
         {
             unchecked
             {
-                // Properties contributes by array reference, so two lists with equal items still
-                // hash differently.
+                // Properties contributes by its items, so lists with equal items hash alike.
                 return ((InstrumentResource != null ? InstrumentResource.GetHashCode() : 0) * 397) ^
-                        (Properties != null ? Properties.GetHashCode() : 0);
+                        (Properties != null ? Properties.Aggregate(0, (hash, property) => hash * 397 ^ property.GetHashCode()) : 0);
             }
         }
 
         public bool Equals(ModelBasedInstrumentResourcePropertyList p)
         {
-            // Arrays compare by reference here, and a null InstrumentResource or a null argument
+            // Arrays compare item by item here, and a null InstrumentResource or a null argument
             // throws NullReferenceException.
-            return InstrumentResource.Equals(p.InstrumentResource) && Properties.Equals(p.Properties);
+            return InstrumentResource.Equals(p.InstrumentResource) && Properties.SequenceEqual(p.Properties);
         }
     }
 
@@ -99,15 +99,15 @@ namespace NationalInstruments.PinMapFramework
             unchecked
             {
                 return ((InstrumentModel != null ? InstrumentModel.GetHashCode() : 0) * 397) ^
-                        (Properties != null ? Properties.GetHashCode() : 0);
+                        (Properties != null ? Properties.Aggregate(0, (hash, property) => hash * 397 ^ property.GetHashCode()) : 0);
             }
         }
 
         public bool Equals(ModelBasedInstrumentPropertyList p)
         {
-            // Same reference comparison of the Properties array; a null InstrumentModel or a null
+            // Same item by item comparison of the Properties array; a null InstrumentModel or a null
             // argument throws.
-            return InstrumentModel.Equals(p.InstrumentModel) && Properties.Equals(p.Properties);
+            return InstrumentModel.Equals(p.InstrumentModel) && Properties.SequenceEqual(p.Properties);
         }
     }
 

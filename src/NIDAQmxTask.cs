@@ -130,9 +130,16 @@ namespace NationalInstruments.PinMapFramework
             {
                 hasException = true;
             }
+            catch (FormatException)
+            {
+                hasException = true;
+            }
+            catch (OverflowException)
+            {
+                hasException = true;
+            }
 
-            // Only index and argument range errors become a PinMapException; a FormatException
-            // from int.Parse passes through.
+            // Index, argument range and number parse errors become a PinMapException.
             if (hasException)
             {
                 throw new PinMapException(string.Format(ErrorMessages.UnableToParseDAQmxTaskChannelListErrorMessage, taskName));

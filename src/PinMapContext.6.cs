@@ -340,9 +340,9 @@ public partial class PinMapContext : IPinMapContext
 
             if (mPerSiteWaveforms[destinationIndex] == null)
             {
-                // The first waveform for a site is stored by reference, not copied. Later ORs
-                // write into that same instrument array, so the source data can change.
-                mPerSiteWaveforms[destinationIndex] = instrumentWaveform;
+                // The first waveform for a site is copied, so later ORs leave the instrument
+                // array unchanged.
+                mPerSiteWaveforms[destinationIndex] = (uint[])instrumentWaveform.Clone();
             }
             else
             {

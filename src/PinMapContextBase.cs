@@ -613,12 +613,11 @@ namespace NationalInstruments.PinMapFramework
                 throw channelGroupNotInContextExceptionProvider(instrumentName, channelGroupId);
             }
 
-            // The session is stored first, then the environment is checked, then the alarm cache
+            // The environment is checked first, then the session is stored, then the alarm cache
             // is cleared. The cache is cleared so the next alarm query rebuilds its list with this
-            // session's alarm info. If the environment check throws, the session has already been
-            // stored and the cache has not been cleared.
-            channelGroup.SetDriverSession(instrumentTypeId, sessionData, alarmInfo);
+            // session's alarm info. If the environment check throws, no session is stored.
             RecordWhetherSessionsWereCreatedInCodeModuleInLabViewDevelopmentSystem(instrumentTypeId);
+            channelGroup.SetDriverSession(instrumentTypeId, sessionData, alarmInfo);
             State.ChannelMap.ClearCachedAlarmInformation();
         }
 

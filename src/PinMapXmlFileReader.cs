@@ -433,10 +433,9 @@ namespace NationalInstruments.PinMapFramework
                     channelGroupInformation.AddChannelGroupElement(new ChannelGroupInformationElement(groupName, channelGroupNode.Attributes["channels"]?.Value, numberOfChannels));
                 }
 
-                // The test uses ChildNodes.Count, so the full-assignment check runs whenever the
-                // element has any child node, including a comment or whitespace node. An
-                // instrument with no children skips it.
-                if (niDCPowerInstrumentNode.ChildNodes.Count > 0)
+                // The full-assignment check runs only when the element has ChannelGroup children,
+                // so an instrument with none, or with only a comment, skips it.
+                if (channelGroupNodes.Any())
                 {
                     channelGroupInformation.ValidateAllChannelsAreAssignedToAChannelGroup(instrumentName, numberOfChannels);
                 }

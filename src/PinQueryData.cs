@@ -262,7 +262,10 @@ namespace NationalInstruments.PinMapFramework
 
         private void VerifyChannelGroupIsCorrectType(ChannelGroup channelGroup, Pin pin)
         {
-            if (NeedToVerifyChannelGroupTypeInformation && !channelGroup.SupportsTypeId(InstrumentTypeId))
+            // A specific type is also checked without a session requirement, because system pins
+            // are not looked up by type.
+            if ((NeedToVerifyChannelGroupTypeInformation || (InstrumentTypeId != null && InstrumentTypeId != SpecialAnyInstrumentTypeId))
+                && !channelGroup.SupportsTypeId(InstrumentTypeId))
             {
                 throw new PinMapException(
                     FormatWrongInstrumentTypeErrorMessage(pin, InstrumentTypeId));

@@ -142,6 +142,18 @@ namespace NationalInstruments.PinMapFramework.Tests
             Assert.Equal(new uint[] { 4, 5, 6 }, new[] { perInstrument[0, 1, 0], perInstrument[0, 1, 1], perInstrument[0, 1, 2] });
             Assert.Equal(perSite, context.PerInstrumentToPerSiteWaveforms(pins, perInstrument));
             Assert.Equal(new[] { new uint[] { 1, 2, 3 }, new uint[] { 4, 5, 6 } }, context.PerInstrumentToPerSiteWaveforms(pins, perInstrumentJagged));
+
+            string path = WriteEditedTwoSites(
+                ("<NIDigitalPatternInstrument name=\"Digital1\" numberOfChannels=\"8\" />",
+                 "<NIDigitalPatternInstrument name=\"Digital1\" numberOfChannels=\"8\" /><NIDigitalPatternInstrument name=\"Digital2\" numberOfChannels=\"2\" />"),
+                ("pin=\"IO0\" siteNumber=\"1\" instrument=\"Digital1\" channel=\"2\"", "pin=\"IO0\" siteNumber=\"1\" instrument=\"Digital2\" channel=\"0\""));
+            IPinMapContext splitContext = TestPinMaps.Create(path);
+            splitContext.SetNIDigitalPatternSession("Digital1", 5);
+            splitContext.SetNIDigitalPatternSession("Digital2", 6);
+            var splitSiteWaveforms = new[] { new[] { new uint[] { 1, 2 }, new uint[] { 4, 0 } }, new[] { new uint[] { 0, 8 } } };
+
+            Assert.Equal(new[] { new uint[] { 1, 2 }, new uint[] { 4, 8 } }, splitContext.PerInstrumentToPerSiteWaveforms(pins, splitSiteWaveforms));
+            Assert.Equal(new uint[] { 4, 0 }, splitSiteWaveforms[0][1]);
         }
 
         [Fact]

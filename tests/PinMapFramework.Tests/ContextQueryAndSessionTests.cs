@@ -27,6 +27,7 @@ namespace NationalInstruments.PinMapFramework.Tests
             Assert.Equal(new[] { DCPowerResource }, instrumentNames);
             Assert.Equal(new[] { "DCPower1/0,DCPower1/2" }, channels);
             Assert.Equal(new[] { "site0/VDD,site1/VDD" }, sitePinLists);
+            Assert.Throws<PinMapException>(() => context.GetInstrumentNamesAndChannelsForPins(NIDCPowerInstrument.TypeIdName, new[] { "SysRef" }, out _, out _, out _));
 
             context.GetAllInstrumentDefinitions("MyCustomInstrument", out string[] customNames, out string[] channelGroupIds, out string[] channelLists);
             Assert.Equal(new[] { "Custom1" }, customNames);

@@ -27,6 +27,18 @@ namespace NationalInstruments.PinMapFramework.Tests
         }
 
         [Fact]
+        public void CreatePinMapContext_DCPowerWithZeroChannels_TakesItsListedAndUnlistedChannelGroups()
+        {
+            string path = TestPinMaps.WriteEditedTwoSites("<NIDigitalPatternInstrument ",
+                "<NIDCPowerInstrument name=\"DCPower2\" numberOfChannels=\"0\"><ChannelGroup name=\"Listed\" channels=\"0:1\" /></NIDCPowerInstrument>" +
+                "<NIDCPowerInstrument name=\"DCPower3\" numberOfChannels=\"0\"><ChannelGroup name=\"A\" /><ChannelGroup name=\"B\" /></NIDCPowerInstrument><NIDigitalPatternInstrument ");
+
+            IPinMapContext context = TestPinMaps.Create(path);
+
+            Assert.Equal(new[] { "DCPower1/0,DCPower1/1,DCPower1/2,DCPower1/3" }, context.GetNIDCPowerResourceStrings());
+        }
+
+        [Fact]
         public void CreatePinMapContext_MissingFile_ThrowsPinMapExceptionNamingThePath()
         {
             string path = Path.Combine(Path.GetTempPath(), "NoSuchPinMap.pinmap");

@@ -41,6 +41,8 @@ namespace NationalInstruments.PinMapFramework.Tests
             var modelProperties = context.GetModelBasedInstrumentProperties("Load1");
             Assert.Equal("StubProgrammableLoad", modelProperties.InstrumentModel);
             Assert.Equal(new[] { ("NI.SupportsCustomInstruments", "true") }, modelProperties.Properties.Select(p => (p.PropertyName, p.PropertyValue)));
+            Assert.Equal(resource, context.GetModelBasedInstrumentResourceProperties("Load1").Single());
+            Assert.Equal(modelProperties, context.GetModelBasedInstrumentProperties("Load1"));
             Assert.Equal(new[] { "LoadPin" }, context.FilterPinsByInstrumentType(new[] { "VDD", "LoadPin" }, "niModelBasedInstrument", string.Empty));
             context.GetInstrumentNamesAndChannelsForPins("niModelBasedInstrument", new[] { "LoadPin" }, out string[] instrumentNames, out string[] channels, out _);
             Assert.Equal(new[] { "Load1" }, instrumentNames);
