@@ -1,5 +1,4 @@
 using NationalInstruments;
-using NationalInstruments.DigitalPattern;
 
 namespace NationalInstruments.PinMapFramework
 {

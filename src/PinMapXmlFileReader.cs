@@ -8,7 +8,6 @@ using System.Reflection;
 using System.Xml;
 using System.Xml.Schema;
 using NationalInstruments.PinMapFramework.InstrumentLibrary;
-using NationalInstruments.PinMapFramework.InstrumentLibrary.Utilities;
 using NationalInstruments.PinMapFramework.Properties;
 
 namespace NationalInstruments.PinMapFramework

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Collections.Generic;
 using System;
 using NationalInstruments.PinMapFramework.Properties;
-using NationalInstruments.PinMapFramework.Session;
 
 namespace NationalInstruments.PinMapFramework
 {

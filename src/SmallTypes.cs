@@ -146,19 +146,3 @@ namespace NationalInstruments.PinMapFramework
     /// <param name="relayGroupName">The group the relay came from, or null for a bare relay.</param>
     public delegate void RelayNameValidator(string relayName, string relayGroupName);
 }
-
-namespace NationalInstruments.PinMapFramework.Session
-{
-}
-
-namespace NationalInstruments.PinMapFramework.PinMapCommon
-{
-}
-
-namespace NationalInstruments.PinMapFramework.PinMapInterfaces
-{
-}
-
-namespace NationalInstruments.PinMapFramework.InstrumentLibrary.Utilities
-{
-}

@@ -21,7 +21,3 @@ namespace NationalInstruments
         X,
     }
 }
-
-namespace NationalInstruments.DigitalPattern
-{
-}

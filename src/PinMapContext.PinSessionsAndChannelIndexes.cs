@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using NationalInstruments.PinMapFramework.InstrumentLibrary;
-using NationalInstruments.PinMapFramework.PinMapInterfaces;
 using NationalInstruments.PinMapFramework.Properties;
 
 namespace NationalInstruments.PinMapFramework

@@ -4,7 +4,6 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices;
-using NationalInstruments.PinMapFramework.PinMapCommon;
 
 namespace NationalInstruments.PinMapFramework
 {
