@@ -126,7 +126,7 @@ namespace NationalInstruments.PinMapFramework
                 {
                     // Only type ids outside the known set are handled here, so a session for a
                     // known type never appears both here and in its typed list.
-                    foreach (var instrumentTypeIdOfSessionAndAlarmInfo in channelGroup.SupportedTypeIds.Except(KnownInstrumentTypesIds))
+                    foreach (var instrumentTypeIdOfSessionAndAlarmInfo in channelGroup.SupportedTypeIds.Except(KnownInstrumentTypeIds))
                     {
                         // Even if we do not have knowledge of this instrument, we will still use the driver session and
                         // registered alarm info in the deserialized channel group.
@@ -163,14 +163,14 @@ namespace NationalInstruments.PinMapFramework
         private static List<NIDCPowerSessionMapping> GetNIDCPowerSessionMappings(ChannelMap channelMap)
         {
             var mappings = new List<NIDCPowerSessionMapping>();
-            foreach (var dcPowerDmmGroup in channelMap.TesterConfiguration.GetChannelGroups("niDCPower"))
+            foreach (var dcPowerChannelGroup in channelMap.TesterConfiguration.GetChannelGroups("niDCPower"))
             {
-                if (dcPowerDmmGroup.GetDriverSession("niDCPower") is object session)
+                if (dcPowerChannelGroup.GetDriverSession("niDCPower") is object session)
                 {
-                    var registeredAlarmInfo = dcPowerDmmGroup.GetRegisteredAlarmInfo("niDCPower");
+                    var registeredAlarmInfo = dcPowerChannelGroup.GetRegisteredAlarmInfo("niDCPower");
                     // DC Power is the only typed mapping that keeps the channel group id, because
                     // an instrument can have several DC Power groups each with its own session.
-                    mappings.Add(new NIDCPowerSessionMapping(dcPowerDmmGroup.Instrument.Name, dcPowerDmmGroup.Id, (ulong)session, registeredAlarmInfo));
+                    mappings.Add(new NIDCPowerSessionMapping(dcPowerChannelGroup.Instrument.Name, dcPowerChannelGroup.Id, (ulong)session, registeredAlarmInfo));
                 }
             }
             return mappings;
@@ -255,12 +255,12 @@ namespace NationalInstruments.PinMapFramework
         private static List<NIRFmxSessionMapping> GetNIRFmxSessionMappings(ChannelMap channelMap)
         {
             var mappings = new List<NIRFmxSessionMapping>();
-            foreach (var rfsaChannelGroup in channelMap.TesterConfiguration.GetChannelGroups("niRFmx"))
+            foreach (var rfmxChannelGroup in channelMap.TesterConfiguration.GetChannelGroups("niRFmx"))
             {
-                if (rfsaChannelGroup.GetDriverSession("niRFmx") is object session)
+                if (rfmxChannelGroup.GetDriverSession("niRFmx") is object session)
                 {
-                    var registeredAlarmInfo = rfsaChannelGroup.GetRegisteredAlarmInfo("niRFmx");
-                    mappings.Add(new NIRFmxSessionMapping(rfsaChannelGroup.Instrument.Name, (ulong)session, registeredAlarmInfo));
+                    var registeredAlarmInfo = rfmxChannelGroup.GetRegisteredAlarmInfo("niRFmx");
+                    mappings.Add(new NIRFmxSessionMapping(rfmxChannelGroup.Instrument.Name, (ulong)session, registeredAlarmInfo));
                 }
             }
             return mappings;
@@ -399,7 +399,7 @@ namespace NationalInstruments.PinMapFramework
         /// Type ids in this set get typed mappings; any other id found on a channel group falls
         /// back to a custom mapping.
         /// </summary>
-        private static readonly HashSet<string> KnownInstrumentTypesIds = new HashSet<string>
+        private static readonly HashSet<string> KnownInstrumentTypeIds = new HashSet<string>
         {
             "niDigitalPattern",
             "niDCPower",

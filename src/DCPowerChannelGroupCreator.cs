@@ -143,11 +143,11 @@ namespace NationalInstruments.PinMapFramework
         {
             // All channels of the grouped instrument share the one channel group created here.
             ChannelGroup channelGroup = groupedInstrument.CreateAndAddChannelGroup(mObjectCreator);
-            foreach (NIDCPowerChannel channelSeriesConnection in channelsInGroup)
+            foreach (NIDCPowerChannel physicalChannel in channelsInGroup)
             {
                 // Each new channel takes the "instrument/channel" id of its physical source, which
                 // the reconnect step later splits to find the original channel.
-                string fullyQualifiedPhysicalChannelId = CreateFullyQualifiedPhysicalChannelId(channelSeriesConnection.Instrument, channelSeriesConnection);
+                string fullyQualifiedPhysicalChannelId = CreateFullyQualifiedPhysicalChannelId(physicalChannel.Instrument, physicalChannel);
                 NIDCPowerChannel channelExpandedChannel = mObjectCreator.CreateNIDCPowerChannel(groupedInstrument, fullyQualifiedPhysicalChannelId, channelGroup);
                 groupedInstrument.AddChannel(channelExpandedChannel);
             }

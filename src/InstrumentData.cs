@@ -20,7 +20,7 @@ namespace NationalInstruments.PinMapFramework
             {
                 "niDCPower", new InstrumentData
                 {
-                    FormatNoSessionErrorMessage = FormatNIDCPowerNoSessionException
+                    FormatNoSessionErrorMessage = FormatNIDCPowerNoSessionErrorMessage
                 }
             },
             {
@@ -127,22 +127,22 @@ namespace NationalInstruments.PinMapFramework
             return string.Format(ErrorMessages.NoSessionSetNIRFInstrumentErrorMessage, pin.Channel.Instrument.Name);
         }
 
-        private static string FormatNIDCPowerNoSessionException(Pin pin)
+        private static string FormatNIDCPowerNoSessionErrorMessage(Pin pin)
         {
             // The cast throws InvalidCastException if an niDCPower pin's instrument is not an
             // NIDCPowerInstrument.
-            NIDCPowerInstrument niPowerInstrument = (NIDCPowerInstrument)pin.Channel.Instrument;
+            NIDCPowerInstrument dcPowerInstrument = (NIDCPowerInstrument)pin.Channel.Instrument;
             // Legacy definitions name the single channel; newer ones name the group the instrument
             // came from.
-            if (niPowerInstrument.LegacyInstrumentDefinition)
+            if (dcPowerInstrument.LegacyInstrumentDefinition)
             {
                 return string.Format(ErrorMessages.NoSessionSetDCPowerChannelErrorMessage,
                     pin.Channel.Instrument.Name, pin.Channel.Id);
             }
             else
             {
-                var originalGroupName = niPowerInstrument.OriginalGroupName;
-                var name = niPowerInstrument.Name;
+                var originalGroupName = dcPowerInstrument.OriginalGroupName;
+                var name = dcPowerInstrument.Name;
                 return string.Format(ErrorMessages.NoSessionSetDCPowerChannelGroupErrorMessage, originalGroupName, name);
             }
         }

@@ -83,7 +83,7 @@ namespace NationalInstruments.PinMapFramework
 
         internal static IEnumerable<string> UnflattenChannels(string channelList, string taskName)
         {
-            var sortedChannels = new List<string>();
+            var expandedChannels = new List<string>();
 
             var hasException = false;
             
@@ -112,13 +112,13 @@ namespace NationalInstruments.PinMapFramework
                         // A reversed range such as "ai3:0" adds nothing and raises no error.
                         for (var channelNumber = firstChannelNumber; channelNumber <= lastChannelNumber; channelNumber++)
                         {
-                            sortedChannels.Add(deviceName + "/" + channelPrefix + channelNumber);
+                            expandedChannels.Add(deviceName + "/" + channelPrefix + channelNumber);
                         }
                     }
                     else
                     {
                         // Entries without ':' are kept as written, with no check or trimming.
-                        sortedChannels.Add(range);
+                        expandedChannels.Add(range);
                     }
                 }
             }
@@ -145,7 +145,7 @@ namespace NationalInstruments.PinMapFramework
                 throw new PinMapException(string.Format(ErrorMessages.UnableToParseDAQmxTaskChannelListErrorMessage, taskName));
             }
 
-            return sortedChannels;
+            return expandedChannels;
         }
 
         private static string SplitIntoChannelPrefixAndChannelRange(string channelsWithoutInstrumentName, out string channelRange)

@@ -249,14 +249,14 @@ namespace NationalInstruments.PinMapFramework
 
         public void GenerateSessionData(out ulong[] sessions, out string[] channelLists, out string[] siteLists)
         {
-            string[] instrumentNames;
-            object[] sessionAndSiteSessionTuples;
-            GenerateSessionData("niDigitalPattern", out sessionAndSiteSessionTuples, out instrumentNames, out channelLists);
+            string[] channelGroupIds;
+            object[] sessionData;
+            GenerateSessionData("niDigitalPattern", out sessionData, out channelGroupIds, out channelLists);
 
             // Each session object is unboxed as ulong; any other boxed type throws an
             // InvalidCastException.
             sessions = Array.ConvertAll<object, ulong>(
-                sessionAndSiteSessionTuples,
+                sessionData,
                 delegate(object session) { return (ulong)session; });
 
             int numberOfChannelGroups = NumberOfChannelGroups;

@@ -163,8 +163,8 @@ namespace NationalInstruments.PinMapFramework
         {
             // The argument is ignored; the single group stored under ChannelGroupId is always
             // returned, or null if none exists.
-            State.ChannelGroups.TryGetValue(ChannelGroupId, out var nIDCPowerChannelGroup);
-            return nIDCPowerChannelGroup;
+            State.ChannelGroups.TryGetValue(ChannelGroupId, out var channelGroup);
+            return channelGroup;
         }
 
         internal override bool SupportsInstrumentType(string instrumentTypeId)
@@ -274,13 +274,13 @@ namespace NationalInstruments.PinMapFramework
             foreach (var instrumentType in sSupportedInstrumentTypes)
             {
                 var instrumentLibraryPropertyName = instrumentType.Key;
-                var pinMapIstrumentTypeId = instrumentType.Value;
+                var pinMapInstrumentTypeId = instrumentType.Value;
                 if (IsBooleanPropertySetOnInstrument(modelBasedInstrument, instrumentLibraryPropertyName))
                 {
-                    supportedInstrumentTypeIds.Add(pinMapIstrumentTypeId);
-                    SupportsFPGAInstrument |= sInstrumentTypesThatSupportFPGA.Contains(pinMapIstrumentTypeId);
-                    mSupportsPins |= pinMapIstrumentTypeId != NIRelayDriverModule.TypeIdName;
-                    mSupportsRelays |= pinMapIstrumentTypeId == NIRelayDriverModule.TypeIdName;
+                    supportedInstrumentTypeIds.Add(pinMapInstrumentTypeId);
+                    SupportsFPGAInstrument |= sInstrumentTypesThatSupportFPGA.Contains(pinMapInstrumentTypeId);
+                    mSupportsPins |= pinMapInstrumentTypeId != NIRelayDriverModule.TypeIdName;
+                    mSupportsRelays |= pinMapInstrumentTypeId == NIRelayDriverModule.TypeIdName;
                 }
             }
         }

@@ -137,9 +137,9 @@ namespace NationalInstruments.PinMapFramework
                 // Looks up the pin's connection to the niRFPM instrument on this site.
                 var dutPin = site.GetDUTPin(pinName, "niRFPM");
                 var channel = dutPin.Channel;
-                var session_object = channel.ChannelGroup.GetDriverSession("niRFPM");
+                var rfpmSession = channel.ChannelGroup.GetDriverSession("niRFPM");
                 // A missing session or one of another type is reported naming the instrument.
-                if (!(session_object is ulong))
+                if (!(rfpmSession is ulong))
                 {
                     throw new PinMapException(string.Format(ErrorMessages.NoSessionSetNIRFInstrumentErrorMessage, channel.Instrument.Name));
                 }
@@ -149,7 +149,7 @@ namespace NationalInstruments.PinMapFramework
                 // NullReferenceException.
                 deembeddingFilePath = dutPin.ConnectionDeembeddingFile!.FilePath;
                 deembeddingOrientation = (int)dutPin.ConnectionDeembeddingFile.Orientation;
-                session = (ulong)session_object!;
+                session = (ulong)rfpmSession!;
             }
 
             private List<string> GetAllDutPinsConnectedToRFPM()

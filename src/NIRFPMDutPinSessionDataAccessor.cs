@@ -44,7 +44,7 @@ namespace NationalInstruments.PinMapFramework
         /// Rectangular storage, indexed [site, pin]. Every site row has the same pin count because
         /// all sites share one list of pin names.
         /// </summary>
-        private class Square2DArray<T> : I2DArray<T>
+        private class Rectangular2DArray<T> : I2DArray<T>
         {
             public T[,] Data { get; private set; }
 
@@ -104,24 +104,24 @@ namespace NationalInstruments.PinMapFramework
 
             internal void GetDUTPinSessionData(out IPinMapContext[] pinMapContexts, out ulong[] sessions, out string[,] portLists, out string[,] deembeddingFilePaths, out int[,] deembeddingOrientations)
             {
-                var squareArray1 = new Square2DArray<string>();
-                var squareArray2 = new Square2DArray<string>();
-                var squareArray3 = new Square2DArray<int>();
+                var portListsArray = new Rectangular2DArray<string>();
+                var deembeddingFilePathsArray = new Rectangular2DArray<string>();
+                var deembeddingOrientationsArray = new Rectangular2DArray<int>();
 
                 // These must be assigned before the build step, because it calls Initialize and
                 // SetItem through the interface fields.
-                mPortsLists = squareArray1;
-                mDeembeddingFilePaths = squareArray2;
-                mDeembeddingOrientations = squareArray3;
+                mPortsLists = portListsArray;
+                mDeembeddingFilePaths = deembeddingFilePathsArray;
+                mDeembeddingOrientations = deembeddingOrientationsArray;
 
                 BuildSessionDataArraysForDUTPins();
 
                 sessions = mSessions;
                 // Data is read only after the build has run, because Initialize replaces the array
                 // instance.
-                portLists = squareArray1.Data;
-                deembeddingFilePaths = squareArray2.Data;
-                deembeddingOrientations = squareArray3.Data;
+                portLists = portListsArray.Data;
+                deembeddingFilePaths = deembeddingFilePathsArray.Data;
+                deembeddingOrientations = deembeddingOrientationsArray.Data;
 
                 // The contexts follow the order of SiteNumbers, while the session and port arrays
                 // follow the order of State.Sites.
@@ -130,20 +130,20 @@ namespace NationalInstruments.PinMapFramework
 
             internal void GetDUTPinSessionData(out IPinMapContext[] pinMapContexts, out ulong[] sessions, out string[][] portLists, out string[][] deembeddingFilePaths, out int[][] deembeddingOrientations)
             {
-                var squareArray1 = new Jagged2DArray<string>();
-                var squareArray2 = new Jagged2DArray<string>();
-                var squareArray3 = new Jagged2DArray<int>();
+                var portListsArray = new Jagged2DArray<string>();
+                var deembeddingFilePathsArray = new Jagged2DArray<string>();
+                var deembeddingOrientationsArray = new Jagged2DArray<int>();
 
-                mPortsLists = squareArray1;
-                mDeembeddingFilePaths = squareArray2;
-                mDeembeddingOrientations = squareArray3;
+                mPortsLists = portListsArray;
+                mDeembeddingFilePaths = deembeddingFilePathsArray;
+                mDeembeddingOrientations = deembeddingOrientationsArray;
 
                 BuildSessionDataArraysForDUTPins();
 
                 sessions = mSessions;
-                portLists = squareArray1.Data;
-                deembeddingFilePaths = squareArray2.Data;
-                deembeddingOrientations = squareArray3.Data;
+                portLists = portListsArray.Data;
+                deembeddingFilePaths = deembeddingFilePathsArray.Data;
+                deembeddingOrientations = deembeddingOrientationsArray.Data;
 
                 pinMapContexts = CreatePerSitePinMapContexts();
             }

@@ -70,7 +70,7 @@ namespace NationalInstruments.PinMapFramework
                 mPortLists[pinIndex] = connection.Id;
                 mDeembeddingFilePaths[pinIndex] = deembeddingFilePath;
                 mDeembeddingOrientations[pinIndex] = deembeddingOrientation;
-                mSessions[pinIndex] = GetSessionsDataForPin();
+                mSessions[pinIndex] = GetSessionForChannelGroup();
             }
 
             private Channel GetConnectionForSystemPinName(string pinName, out SystemPin pin, out string deembeddingFilePath, out int deembeddingOrientation)
@@ -89,7 +89,7 @@ namespace NationalInstruments.PinMapFramework
                 return channel;
             }
 
-            private ulong GetSessionsDataForPin()
+            private ulong GetSessionForChannelGroup()
             {
                 var session = mChannelGroup.GetDriverSession(NIRFPMInstrument.TypeIdName);
 

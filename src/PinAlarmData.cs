@@ -71,7 +71,7 @@ namespace NationalInstruments.PinMapFramework
         /// </summary>
         private static Dictionary<ChannelGroup, List<Channel>> GetChannelGroupsAndChannels(List<Pin> pins)
         {
-            var mappedChannels = pins.Select(dutPin => dutPin.Channel);
+            var mappedChannels = pins.Select(pin => pin.Channel);
             var channelGroupToChannels = new Dictionary<ChannelGroup, List<Channel>>();
             foreach (var channel in mappedChannels)
             {

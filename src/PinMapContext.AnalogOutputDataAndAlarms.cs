@@ -315,7 +315,7 @@ namespace NationalInstruments.PinMapFramework
     /// This is the per-site version of the builder above. Each channel's row is chosen by both the
     /// pin index and the site index that the delegate returns for that channel.
     /// </summary>
-    private static T[,] CreatePerSiteMultisiteDataForDAQmxAnalogOutputSingleTask<T>(int numberOfTaskChannels, int numberOfSamplesPerPin, T[] idleValueArray, T[][][] samplesPerSitePerPin, GetChannelSiteIndexAndPinIndexDelegate getChannelPinIndexAndSiteIndex)
+    private static T[,] CreatePerSiteMultisiteDataForDAQmxAnalogOutputSingleTask<T>(int numberOfTaskChannels, int numberOfSamplesPerPin, T[] idleValueArray, T[][][] samplesPerSitePerPin, GetChannelPinIndexAndSiteIndexDelegate getChannelPinIndexAndSiteIndex)
     {
       var taskData = new T[numberOfTaskChannels, numberOfSamplesPerPin];
       for (var channelIndex = 0; channelIndex < numberOfTaskChannels; channelIndex++)
@@ -508,13 +508,13 @@ namespace NationalInstruments.PinMapFramework
     }
 
     /// <summary>
-    /// Splits a flat array into numberOfChannels consecutive rows of equal length, keeping the
+    /// Splits a flat array into numberOfRows consecutive rows of equal length, keeping the
     /// original element order. The callers pass the pin count, the site count, or pins times sites
     /// as the row count.
     /// </summary>
-    static object[][] ConvertToTwoDimensionArray(object[] dataOneDim, int numberOfChannels)
+    static object[][] ConvertToTwoDimensionArray(object[] dataOneDim, int numberOfRows)
     {
-      var data2Dim = new object[numberOfChannels][];
+      var data2Dim = new object[numberOfRows][];
 
       // expected on-entry data 1d array content:
       // [x y z|x y z|x y z] where [x[] y[] z[]] are site-specific data & x/y/z are pin data, 3 pins.eg.
@@ -524,8 +524,8 @@ namespace NationalInstruments.PinMapFramework
       // Integer division: the length of each row is the total length divided by the number of
       // rows. For example, 12 elements over 4 rows gives rows of 3. Any remainder that does not
       // divide evenly is not accounted for by this sizing.
-      var siteDataLen = sitePinDataTotalLen/numberOfChannels;
-      for (var i = 0; i < numberOfChannels; i++) // size site data - no. of unique pins
+      var siteDataLen = sitePinDataTotalLen/numberOfRows;
+      for (var i = 0; i < numberOfRows; i++) // size site data - no. of unique pins
         data2Dim[i] = new object[siteDataLen];
       
       var jChannel = 0;

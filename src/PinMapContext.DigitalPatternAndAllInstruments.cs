@@ -180,20 +180,20 @@ namespace NationalInstruments.PinMapFramework
                 for (int siteIndex = 0; siteIndex < patternSites.Count; ++siteIndex)
                 {
                     bool testSiteValue = getArrayItem(instrumentSitePatternResults, patternSiteNumber, siteIndex);
-                    var testSiteResult = patternSites[siteIndex];
-                    if (perSiteData[testSiteResult] != null)
+                    var testSiteIndex = patternSites[siteIndex];
+                    if (perSiteData[testSiteIndex] != null)
                     {
                         // A site served by more than one channel group passes only if every group
                         // passed it. For example, true from group 0 and false from group 1 gives
                         // false. Nullable AND would keep null, but this branch only runs once the
                         // slot is already non-null.
-                        perSiteData[testSiteResult] &= testSiteValue;
+                        perSiteData[testSiteIndex] &= testSiteValue;
                     }
                     else
                     {
                         // The first result seen for a site starts the value, so a site's first
                         // result is never ANDed against a default of false.
-                        perSiteData[testSiteResult] = testSiteValue;
+                        perSiteData[testSiteIndex] = testSiteValue;
                     }
                 }
             }
@@ -289,7 +289,7 @@ namespace NationalInstruments.PinMapFramework
         /// with the site index it maps to. The copier decides how data moves for each layout. A
         /// site listed under several groups is written once per group, so the last group wins.
         /// </summary>
-        private static void PerInstrumentToPerSiteData(IPerInstrumentToPerSiteDataCopier waveformCopier, NIDigitalPatternPinQueryData pinQueryData)
+        private static void PerInstrumentToPerSiteData(IPerInstrumentToPerSiteDataCopier dataCopier, NIDigitalPatternPinQueryData pinQueryData)
         {
             int numberOfPerInstrumentSites = pinQueryData.NumberOfChannelGroups;
             for (int instrumentSite = 0; instrumentSite < numberOfPerInstrumentSites; ++instrumentSite)
@@ -297,8 +297,8 @@ namespace NationalInstruments.PinMapFramework
                 IList<int> testSites = pinQueryData.GetSiteIndexes(instrumentSite);
                 for (int siteArrayIndex = 0; siteArrayIndex < testSites.Count; ++siteArrayIndex)
                 {
-                    int siteNumber = testSites[siteArrayIndex];
-                    waveformCopier.CopyDataFromPerInstrumentToPerSiteStructure(instrumentSite, siteArrayIndex, siteNumber);
+                    int siteIndex = testSites[siteArrayIndex];
+                    dataCopier.CopyDataFromPerInstrumentToPerSiteStructure(instrumentSite, siteArrayIndex, siteIndex);
                 }
             }
         }
@@ -912,7 +912,7 @@ namespace NationalInstruments.PinMapFramework
             // FPGA instruments whose VI reference is null are dropped, so this list can be shorter
             // than the FPGA instrument list.
             return GetFPGAInstruments().Select(instr => instr.FPGAVIReference)
-                .Where(session => session != null)
+                .Where(fpgaViReference => fpgaViReference != null)
                 .Cast<ulong>();
         }
         #endregion

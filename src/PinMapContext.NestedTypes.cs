@@ -407,7 +407,7 @@ public partial class PinMapContext : IPinMapContext
         public int SiteNumber { get; }
     }
 
-    private delegate void GetChannelSiteIndexAndPinIndexDelegate(int channelIndex, out int channelSiteIndex, out int channelPinIndex);
+    private delegate void GetChannelPinIndexAndSiteIndexDelegate(int channelIndex, out int channelPinIndex, out int channelSiteIndex);
 
     private interface IPerInstrumentToPerSiteDataCopier
     {

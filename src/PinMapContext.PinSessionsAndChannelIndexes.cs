@@ -19,7 +19,7 @@ namespace NationalInstruments.PinMapFramework
             pin = ValidateAndExpandPinName(pin, nameof(pin), ValidPinTypes.AllPins);
             ClassifyPins(new[] { pin }, out var dutPins, out var systemPins);
             var references = new List<ulong>();
-            foreach (var correctedPin in dutPins)
+            foreach (var dutPinName in dutPins)
             {
                 // A DUT pin yields one reference per site, in Sites order. System pins follow
                 // after all DUT pins, so the result length is the number of DUT pins times the
@@ -27,13 +27,13 @@ namespace NationalInstruments.PinMapFramework
                 foreach (var site in Sites)
                 {
                     // Only the first DUT pin found for the name on each site is used.
-                    var dutPin = site.GetDUTPins(correctedPin).First();
+                    var dutPin = site.GetDUTPins(dutPinName).First();
                     references.Add(GetFPGAVIReference(dutPin, (string pName) => new PinMapException(string.Format(ErrorMessages.DUTPinFPGAWrongInstrumentTypeErrorMessage, pin, site.SiteNumber))));
                 }
             }
-            foreach (var correctedPin in systemPins)
+            foreach (var systemPinName in systemPins)
             {
-                var systemPin = State.ChannelMap.GetSystemPin(correctedPin);
+                var systemPin = State.ChannelMap.GetSystemPin(systemPinName);
                 references.Add(GetFPGAVIReference(systemPin, (string pName) => new PinMapException(string.Format(ErrorMessages.SystemPinFPGAWrongInstrumentTypeErrorMessage, pin))));
             }
             return references.ToArray();
@@ -74,8 +74,8 @@ namespace NationalInstruments.PinMapFramework
         /// <inheritdoc/>
         public void GetNIDAQmxTask(string pin, out object task, out string channelList)
         {
-            var actualPin = ValidateAndExpandPinNames(pin, nameof(pin), ValidPinTypes.AllPins);
-            InternalGetTaskData(actualPin, out task, out channelList);
+            var actualPins = ValidateAndExpandPinNames(pin, nameof(pin), ValidPinTypes.AllPins);
+            InternalGetTaskData(actualPins, out task, out channelList);
         }
 
         /// <inheritdoc/>
@@ -88,8 +88,8 @@ namespace NationalInstruments.PinMapFramework
         /// <inheritdoc/>
         public void GetNIDAQmxTasks(string pin, out object[] tasks, out string[] channelLists)
         {
-            var actualPin = ValidateAndExpandPinNames(pin, nameof(pin), ValidPinTypes.AllPins);
-            InternalGetTaskData(actualPin, out tasks, out channelLists);
+            var actualPins = ValidateAndExpandPinNames(pin, nameof(pin), ValidPinTypes.AllPins);
+            InternalGetTaskData(actualPins, out tasks, out channelLists);
         }
 
         /// <inheritdoc/>
@@ -102,29 +102,29 @@ namespace NationalInstruments.PinMapFramework
         /// <inheritdoc/>
         public void GetNIRelayDriverSession(string relay, out ulong niSwitchSession, out string niSwitchRelayNames)
         {
-            var actualRelay = ValidateAndExpandRelayNames(relay, nameof(relay), ValidRelayTypes.AllRelays);
-            InternalGetSessionForRelayDriverModule(actualRelay, out niSwitchSession, out niSwitchRelayNames);
+            var actualRelays = ValidateAndExpandRelayNames(relay, nameof(relay), ValidRelayTypes.AllRelays);
+            InternalGetSessionForRelayDriverModule(actualRelays, out niSwitchSession, out niSwitchRelayNames);
         }
 
         /// <inheritdoc/>
         public void GetNIRelayDriverSession(string[] relays, out ulong niSwitchSession, out string niSwitchRelayNames)
         {
-            var actualRelay = ValidateAndExpandRelayNames(relays, nameof(relays), ValidRelayTypes.AllRelays);
-            InternalGetSessionForRelayDriverModule(actualRelay, out niSwitchSession, out niSwitchRelayNames);
+            var actualRelays = ValidateAndExpandRelayNames(relays, nameof(relays), ValidRelayTypes.AllRelays);
+            InternalGetSessionForRelayDriverModule(actualRelays, out niSwitchSession, out niSwitchRelayNames);
         }
 
         /// <inheritdoc/>
         public void GetNIRelayDriverSessions(string relay, out ulong[] niSwitchSessions, out string[] niSwitchRelayNames)
         {
-            var actualRelay = ValidateAndExpandRelayNames(relay, nameof(relay), ValidRelayTypes.AllRelays);
-            InternalGetSessionsForRelayDriverModule(actualRelay, out niSwitchSessions, out niSwitchRelayNames);
+            var actualRelays = ValidateAndExpandRelayNames(relay, nameof(relay), ValidRelayTypes.AllRelays);
+            InternalGetSessionsForRelayDriverModule(actualRelays, out niSwitchSessions, out niSwitchRelayNames);
         }
 
         /// <inheritdoc/>
         public void GetNIRelayDriverSessions(string[] relays, out ulong[] niSwitchSessions, out string[] niSwitchRelayNames)
         {
-            var actualRelay = ValidateAndExpandRelayNames(relays, nameof(relays), ValidRelayTypes.AllRelays);
-            InternalGetSessionsForRelayDriverModule(actualRelay, out niSwitchSessions, out niSwitchRelayNames);
+            var actualRelays = ValidateAndExpandRelayNames(relays, nameof(relays), ValidRelayTypes.AllRelays);
+            InternalGetSessionsForRelayDriverModule(actualRelays, out niSwitchSessions, out niSwitchRelayNames);
         }
 
         /// <inheritdoc/>
@@ -163,9 +163,9 @@ namespace NationalInstruments.PinMapFramework
         {
             object[] sessions;
             string[] channelLists;
-            string[] groupNames;
+            string[] channelGroupIds;
 
-            InternalGetSessionData(instrumentTypeId, pins, out sessions, out groupNames, out channelLists);
+            InternalGetSessionData(instrumentTypeId, pins, out sessions, out channelGroupIds, out channelLists);
 
             // Single-session overloads require the pins to resolve to exactly one session across
             // all sites. Otherwise they throw with the actual count.
@@ -183,9 +183,9 @@ namespace NationalInstruments.PinMapFramework
         {
             object[] sessions;
             string[] channelLists;
-            string[] groupNames;
+            string[] channelGroupIds;
 
-            InternalGetSessionData(instrumentTypeId, pins, out sessions, out groupNames, out channelLists);
+            InternalGetSessionData(instrumentTypeId, pins, out sessions, out channelGroupIds, out channelLists);
 
             return sessions.Cast<ulong>().ToArray();
         }
@@ -199,9 +199,9 @@ namespace NationalInstruments.PinMapFramework
         {
             object[] sessions;
             string[] channelLists;
-            string[] groupNames;
+            string[] channelGroupIds;
 
-            InternalGetSessionData(instrumentTypeId, pins, out sessions, out groupNames, out channelLists);
+            InternalGetSessionData(instrumentTypeId, pins, out sessions, out channelGroupIds, out channelLists);
 
             if (sessions.Length != 1)
             {
@@ -217,9 +217,9 @@ namespace NationalInstruments.PinMapFramework
         private void InternalGetSessions(string instrumentTypeId, string[] pins, out ulong[] sessions, out string[] channelLists)
         {
             object[] multiSessions;
-            string[] groupNames;
+            string[] channelGroupIds;
 
-            InternalGetSessionData(instrumentTypeId, pins, out multiSessions, out groupNames, out channelLists);
+            InternalGetSessionData(instrumentTypeId, pins, out multiSessions, out channelGroupIds, out channelLists);
 
             sessions = multiSessions.Cast<ulong>().ToArray();
         }
@@ -227,9 +227,9 @@ namespace NationalInstruments.PinMapFramework
         private void InternalGetSessionForRelayDriverModule(string[] relays, out ulong niSwitchSession, out string niSwitchRelayNames)
         {
             object[] sessions;
-            string[] groupNames;
+            string[] niSwitchRelayNameLists;
 
-            InternalGetSessionDataForRelayDriverModule(relays, out sessions, out groupNames);
+            InternalGetSessionDataForRelayDriverModule(relays, out sessions, out niSwitchRelayNameLists);
 
             // A relay query with the singular output must resolve to one relay driver session. The
             // relay names come from the matching group entry.
@@ -239,8 +239,8 @@ namespace NationalInstruments.PinMapFramework
             }
 
             niSwitchSession = (ulong)sessions[0];
-            // The relay names for the single session are taken from the first group name.
-            niSwitchRelayNames = groupNames[0];
+            // The relay names for the single session are taken from the first relay name list.
+            niSwitchRelayNames = niSwitchRelayNameLists[0];
         }
 
         private void InternalGetSessionsForRelayDriverModule(string[] relays, out ulong[] niSwitchSessions, out string[] niSwitchRelayNames)
@@ -296,9 +296,9 @@ namespace NationalInstruments.PinMapFramework
 
             // The result keeps one mask per site, taken from the only instrument row.
             masks = new uint[multiMasks.GetLength(1)];
-            for (int multiMaskIndex = 0; multiMaskIndex < multiMasks.GetLength(1); multiMaskIndex++)
+            for (int siteIndex = 0; siteIndex < multiMasks.GetLength(1); siteIndex++)
             {
-                masks[multiMaskIndex] = multiMasks[0, multiMaskIndex];
+                masks[siteIndex] = multiMasks[0, siteIndex];
             }
         }
 
@@ -318,7 +318,7 @@ namespace NationalInstruments.PinMapFramework
 
         private void InternalGetNIHSDIOChannelMasks(IList<string> pinNames, out uint[,] masks)
         {
-            var hsdioInstruments = GetHSDIOInstrumentData(pinNames, out var instruments);
+            var masksByInstrumentAndSite = GetHSDIOInstrumentData(pinNames, out var instruments);
 
             // The first dimension is one row per HSDIO instrument and the second is one column per
             // site. Columns follow SiteNumbers order, so column k is the k-th site in this
@@ -333,7 +333,7 @@ namespace NationalInstruments.PinMapFramework
                 {
                     // A missing instrument or site key in the lookup makes the indexer throw.
                     // Every instrument in the list is expected to have a mask for every site.
-                    masks[instrumentIndex, siteIndex] = hsdioInstruments[instrument][site];
+                    masks[instrumentIndex, siteIndex] = masksByInstrumentAndSite[instrument][site];
                     siteIndex++;
                 }
 
@@ -343,7 +343,7 @@ namespace NationalInstruments.PinMapFramework
 
         private void InternalGetNIHSDIOChannelMasks(IList<string> pinNames, out uint[][] masks)
         {
-            var hsdioInstruments = GetHSDIOInstrumentData(pinNames, out var instruments);
+            var masksByInstrumentAndSite = GetHSDIOInstrumentData(pinNames, out var instruments);
 
             masks = new uint[instruments.Count][];
 
@@ -355,7 +355,7 @@ namespace NationalInstruments.PinMapFramework
                 var siteIndex = 0;
                 foreach (var site in SiteNumbers)
                 {
-                    masks[instrumentIndex][siteIndex] = hsdioInstruments[instrument][site];
+                    masks[instrumentIndex][siteIndex] = masksByInstrumentAndSite[instrument][site];
                     siteIndex++;
                 }
 
@@ -406,9 +406,9 @@ namespace NationalInstruments.PinMapFramework
 
             // The full table is computed and then one cell is read, so the cost matches a query
             // over all of pins.
-            GetChannelGroupAndChannelIndex(instrumentTypeId, pins, out var _, out var instrumentChannelIndices, out var instrumentChannelNumbers);
-            channelGroupIndex = instrumentChannelIndices[pinIndex, siteIndex];
-            channelIndex = instrumentChannelNumbers[pinIndex, siteIndex];
+            GetChannelGroupAndChannelIndex(instrumentTypeId, pins, out var _, out var channelGroupIndices, out var channelIndices);
+            channelGroupIndex = channelGroupIndices[pinIndex, siteIndex];
+            channelIndex = channelIndices[pinIndex, siteIndex];
         }
 
         /// <inheritdoc/>
@@ -417,7 +417,7 @@ namespace NationalInstruments.PinMapFramework
             // filter to get only switches in this context
             var switchModules = State.ChannelMap.TesterConfiguration.Multiplexers.Where(SwitchIsInThisContext);
 
-            var ports = new List<string>();
+            var moduleNames = new List<string>();
             var calibPaths = new List<string>();
             foreach (var module in switchModules)
             {
@@ -425,13 +425,13 @@ namespace NationalInstruments.PinMapFramework
                 // are appended together, so they stay index-aligned.
                 if (module.TypeId == "ni5530RFPortModule")
                 {
-                    ports.Add(module.Name);
+                    moduleNames.Add(module.Name);
                     var instrument = module as NI5530RFPortModuleInstrument;
                     // Relative calibration paths are resolved before being returned.
                     calibPaths.Add(ResolvePathIfRelative(instrument.CalibrationFilePath));
                 }
             }
-            ni5530RFPortModuleNames = ports.ToArray();
+            ni5530RFPortModuleNames = moduleNames.ToArray();
             calibrationFilePaths = calibPaths.ToArray();
         }
 

@@ -508,7 +508,7 @@ namespace NationalInstruments.PinMapFramework
         {
             var pins = ValidateAndExpandPinNames(pin, nameof(pin));
 
-            InternalGetNIHSDIOSessions(pins, out UInt64[] acquisitionSessionData, out UInt64[] generationSesssionData, out string[] channelListData);
+            InternalGetNIHSDIOSessions(pins, out UInt64[] acquisitionSessionData, out UInt64[] generationSessionData, out string[] channelListData);
 
             // The acquisition array length decides the count; the generation and channel list
             // arrays are built with the same length, so indexing 0 is valid on all three.
@@ -518,7 +518,7 @@ namespace NationalInstruments.PinMapFramework
             }
 
             acquisitionSession = acquisitionSessionData[0];
-            generationSession = generationSesssionData[0];
+            generationSession = generationSessionData[0];
             channelList = channelListData[0];
         }
 
@@ -527,7 +527,7 @@ namespace NationalInstruments.PinMapFramework
         {
             pins = ValidateAndExpandPinNames(pins, nameof(pins));
 
-            InternalGetNIHSDIOSessions(pins, out ulong[] acquisitionSessionData, out ulong[] generationSesssionData, out string[] channelListData);
+            InternalGetNIHSDIOSessions(pins, out ulong[] acquisitionSessionData, out ulong[] generationSessionData, out string[] channelListData);
 
             if (acquisitionSessionData.Length != 1)
             {
@@ -535,7 +535,7 @@ namespace NationalInstruments.PinMapFramework
             }
 
             acquisitionSession = acquisitionSessionData[0];
-            generationSession = generationSesssionData[0];
+            generationSession = generationSessionData[0];
             channelList = channelListData[0];
         }
 
@@ -552,9 +552,9 @@ namespace NationalInstruments.PinMapFramework
             {
                 // The cast assumes every niHSDIO entry was stored by SetNIHSDIOSessions as a
                 // session pair; any other stored object would throw here.
-                var vModelSession = (NIHSDIOInstrument.NIHSDIOSessionPair)sessionDataArray[i];
-                acquisitionSessions[i] = vModelSession.AcquisitionSession;
-                generationSessions[i] = vModelSession.GenerationSession;
+                var sessionPair = (NIHSDIOInstrument.NIHSDIOSessionPair)sessionDataArray[i];
+                acquisitionSessions[i] = sessionPair.AcquisitionSession;
+                generationSessions[i] = sessionPair.GenerationSession;
             }
         }
         #endregion Get Sessions and Session Data

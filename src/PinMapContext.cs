@@ -521,9 +521,9 @@ namespace NationalInstruments.PinMapFramework
             {
                // An object[] is stored by reference, not copied, so later changes the caller makes
                // to that array are visible to every reader of this dataId.
-               if (data is object[] data1)
+               if (data is object[] objectData)
                {
-                  dictionary[dataId] = data1;
+                  dictionary[dataId] = objectData;
                }
                else
                {

@@ -114,7 +114,7 @@ namespace NationalInstruments.PinMapFramework
         /// Verifies that a given pin name exists in the Channel Map.
         /// Throws an exception if it does not.
         /// </summary>
-        private void VerifyPinNameParametersIsInChannelMap(string pinName, string parameterName, string? pinGroupName = null, bool requireNonEmptyPinName = true)
+        private void VerifyPinNameParameterIsInChannelMap(string pinName, string parameterName, string? pinGroupName = null, bool requireNonEmptyPinName = true)
         {
             VerifyPinNameParameter(pinName, parameterName, State.ChannelMap.PinNames, pinGroupName, requireNonEmptyPinName);
         }
@@ -399,9 +399,9 @@ namespace NationalInstruments.PinMapFramework
             var relayIndex = 0;
             var openRelays = new HashSet<string>();
             var closedRelays = new HashSet<string>();
-            foreach (var parameter in relayNames)
+            foreach (var relayNameOrGroupName in relayNames)
             {
-                var channels = ValidateAndExpandRelayNames(parameter, nameof(relayNames), ValidRelayTypes.AllRelays);
+                var channels = ValidateAndExpandRelayNames(relayNameOrGroupName, nameof(relayNames), ValidRelayTypes.AllRelays);
                 var switchRelayAction = switchRelayActions[relayIndex];
 
                 foreach (var channel in channels)

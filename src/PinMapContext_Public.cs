@@ -1269,7 +1269,7 @@ namespace NationalInstruments.PinMapFramework
             // An empty pin name skips the channel-map check and is passed as-is to the getter. A
             // null pin or a non-empty pin is always checked first.
             if (pin == null || pin.Length > 0)
-                VerifyPinNameParametersIsInChannelMap(pin, "pin", null, true);
+                VerifyPinNameParameterIsInChannelMap(pin, "pin", null, true);
             // The pin check runs before the id check, so a bad pin is reported even when
             // inputDataId is also null.
             ValidateParameterIsNotNull(inputDataId, "inputDataId");
@@ -1382,7 +1382,7 @@ namespace NationalInstruments.PinMapFramework
                     // Publishing goes only to the sites that the pin belongs to and that are also
                     // active in this context. A pin with no active sites still takes its value
                     // from the array, so later indexes stay lined up.
-                    var wrongSites = pin.Sites.Select(x => x.SiteNumber).Intersect(SiteNumbers);
+                    var matchingSiteNumbers = pin.Sites.Select(x => x.SiteNumber).Intersect(SiteNumbers);
                     // This is the first pin seen on this channel in the group, so it takes the
                     // next value. Later pins on the same channel publish that same value and do
                     // not advance the index.
@@ -1394,7 +1394,7 @@ namespace NationalInstruments.PinMapFramework
 
                     // The same value is published once for each matching site, under the pin's own
                     // name and not the channel's name.
-                    foreach (var siteNumber in wrongSites)
+                    foreach (var siteNumber in matchingSiteNumbers)
                     {
                         publishAction(siteNumber, pin.Name, publishedDataId, measurement);
                     }
@@ -1429,7 +1429,7 @@ namespace NationalInstruments.PinMapFramework
                 {
                     // Only the sites shared by the pin and this context get a publish. As in the
                     // flat form, the value is still taken even when none of them match.
-                    var wrongSites = pin.Sites.Select(x => x.SiteNumber).Intersect(Sites.Select(x => x.SiteNumber));
+                    var matchingSiteNumbers = pin.Sites.Select(x => x.SiteNumber).Intersect(Sites.Select(x => x.SiteNumber));
                     // A channel already seen in this group reuses its cell. Only a new channel
                     // moves index2 forward, so the columns count channels, not pins.
                     if (!channelToMeasurement.TryGetValue(pin.Channel, out var measurement))
@@ -1438,7 +1438,7 @@ namespace NationalInstruments.PinMapFramework
                         channelToMeasurement[pin.Channel] = measurement;
                     }
 
-                    foreach (var siteNumber in wrongSites)
+                    foreach (var siteNumber in matchingSiteNumbers)
                     {
                         publishAction(siteNumber, pin.Name, publishedDataId, measurement);
                     }
@@ -1469,7 +1469,7 @@ namespace NationalInstruments.PinMapFramework
                 var index2 = 0;
                 foreach (Pin pin in pinList)
                 {
-                    var wrongSites = pin.Sites.Select(x => x.SiteNumber).Intersect(Sites.Select(x => x.SiteNumber));
+                    var matchingSiteNumbers = pin.Sites.Select(x => x.SiteNumber).Intersect(Sites.Select(x => x.SiteNumber));
                     if (!channelToMeasurement.TryGetValue(pin.Channel, out var measurement))
                     {
                         // The row comes from the group position and the column from the count of
@@ -1478,7 +1478,7 @@ namespace NationalInstruments.PinMapFramework
                         channelToMeasurement[pin.Channel] = measurement;
                     }
 
-                    foreach (var siteNumber in wrongSites)
+                    foreach (var siteNumber in matchingSiteNumbers)
                     {
                         publishAction(siteNumber, pin.Name, publishedDataId, measurement);
                     }

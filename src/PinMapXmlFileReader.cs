@@ -1098,9 +1098,9 @@ namespace NationalInstruments.PinMapFramework
                 var siteNodes = sitesNode.SelectNodes("./pm:Site", mNamespaceManager);
                 foreach (XmlNode siteNode in siteNodes)
                 {
-                    if (int.TryParse(siteNode!.Attributes!["siteNumber"]!.Value, out int intresult))
+                    if (int.TryParse(siteNode!.Attributes!["siteNumber"]!.Value, out int siteNumber))
                     {
-                        yield return intresult;
+                        yield return siteNumber;
                     }
                 }
             }
@@ -1155,15 +1155,15 @@ namespace NationalInstruments.PinMapFramework
 
                 foreach (var siteStringRep in ChannelMap.GetIndividualSiteNumbersFromConcatenatedSiteNumberString(connectionNode.Attributes!["siteNumber"]!.Value))
                 {
-                    if (!pinmapSitesFilter.TryGetSite(siteStringRep, out int intresult))
+                    if (!pinmapSitesFilter.TryGetSite(siteStringRep, out int siteNumber))
                         throw new PinMapException(string.Format(CultureInfo.CurrentCulture, ErrorMessages.InvalidSiteInConnection, siteStringRep, connectionNode.Attributes["pin"].Value));
 
-                    if (siteFilter.IsSiteValid(intresult))
+                    if (siteFilter.IsSiteValid(siteNumber))
                     {
                         // This assumes each pin on a site already has at least one DUTPin, so
                         // ReadSites and the pin definitions must have been read first. Only the
                         // first DUTPin is used.
-                        DUTPin dutPin = channelMap.GetSite(intresult).GetDUTPins(connectionNode.Attributes["pin"].Value).First();
+                        DUTPin dutPin = channelMap.GetSite(siteNumber).GetDUTPins(connectionNode.Attributes["pin"].Value).First();
 
                         // Each pin on each site may have only one direct or multiplexed
                         // connection. Listing the same site twice in siteNumber also reaches this
@@ -1195,12 +1195,12 @@ namespace NationalInstruments.PinMapFramework
                 {
                     foreach (var siteStringRep in ChannelMap.GetIndividualSiteNumbersFromConcatenatedSiteNumberString(multiplexedDutPinRouteNode.Attributes!["siteNumber"]!.Value))
                     {
-                        if (!pinmapSitesFilter.TryGetSite(siteStringRep, out int intresult))
+                        if (!pinmapSitesFilter.TryGetSite(siteStringRep, out int siteNumber))
                             throw new PinMapException(string.Format(CultureInfo.CurrentCulture, ErrorMessages.InvalidSiteInConnection, siteStringRep, multiplexedDutPinRouteNode.Attributes["pin"].Value));
 
-                        if (siteFilter.IsSiteValid(intresult))
+                        if (siteFilter.IsSiteValid(siteNumber))
                         {
-                            DUTPin dutPin = channelMap.GetSite(intresult).GetDUTPins(multiplexedDutPinRouteNode.Attributes["pin"].Value).First();
+                            DUTPin dutPin = channelMap.GetSite(siteNumber).GetDUTPins(multiplexedDutPinRouteNode.Attributes["pin"].Value).First();
 
                             if (dutPin.Channel != null)
                                 throw new PinMapException(string.Format(CultureInfo.CurrentCulture, ErrorMessages.MultipleConnectionsForSite, multiplexedDutPinRouteNode.Attributes["pin"].Value, siteStringRep));
@@ -1334,12 +1334,12 @@ namespace NationalInstruments.PinMapFramework
 
                 foreach (var siteStringRep in ChannelMap.GetIndividualSiteNumbersFromConcatenatedSiteNumberString(dutRelayConnectionNode.Attributes["siteNumber"].Value))
                 {
-                    if (!pinmapSitesFilter.TryGetSite(siteStringRep, out int intresult))
+                    if (!pinmapSitesFilter.TryGetSite(siteStringRep, out int siteNumber))
                         throw new PinMapException(string.Format(CultureInfo.CurrentCulture, ErrorMessages.InvalidSiteInRelayConnection, siteStringRep, dutRelayConnectionNode.Attributes["relay"].Value));
 
-                    if (siteFilter.IsSiteValid(intresult))
+                    if (siteFilter.IsSiteValid(siteNumber))
                     {
-                        var siteRelay = channelMap.GetSite(intresult).GetSiteRelay(dutRelayConnectionNode.Attributes["relay"].Value);
+                        var siteRelay = channelMap.GetSite(siteNumber).GetSiteRelay(dutRelayConnectionNode.Attributes["relay"].Value);
 
                         if (siteRelay.Channel != null)
                             throw new PinMapException(string.Format(CultureInfo.CurrentCulture, ErrorMessages.MultipleRelayConnectionsForSite, dutRelayConnectionNode.Attributes["relay"].Value, siteStringRep));

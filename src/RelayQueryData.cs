@@ -221,8 +221,8 @@ namespace NationalInstruments.PinMapFramework
 
                 // System relays appear by name; site relays as "site<N>/<name>", for example
                 // "site2/K1".
-                var siteRelayId = GetSiteRelayListForUniqueChannelRelays(channelGroup);
-                siteRelayLists[i] = ChannelMap.CreateChannelListString(siteRelayId);
+                var siteRelays = GetSiteRelayListForUniqueChannelRelays(channelGroup);
+                siteRelayLists[i] = ChannelMap.CreateChannelListString(siteRelays);
             }
         }
 
@@ -236,7 +236,7 @@ namespace NationalInstruments.PinMapFramework
 
         private IEnumerable<string> GetSiteRelayListForUniqueChannelRelays(ChannelGroup channelGroup)
         {
-            return mChannelGroupToUniqueRelayListMap[channelGroup].Select(RelayToSiteRelayList);
+            return mChannelGroupToUniqueRelayListMap[channelGroup].Select(RelayToSiteRelayString);
         }
 
         private static string FormatUnconnectedRelayErrorMessage(Relay relay)
@@ -257,23 +257,23 @@ namespace NationalInstruments.PinMapFramework
             return relay.Channel.Id;
         }
 
-        private static string RelayToSiteRelayList(Relay relay)
+        private static string RelayToSiteRelayString(Relay relay)
         {
             var siteRelay = relay as SiteRelay;
             var systemRelay = relay as SystemRelay;
             // A relay that is neither a SiteRelay nor a SystemRelay is passed as null to the
             // system overload and throws a NullReferenceException there.
             return (siteRelay != null
-                           ? RelayToSiteRelayList(siteRelay)
-                           : RelayToSiteRelayList(systemRelay));
+                           ? RelayToSiteRelayString(siteRelay)
+                           : RelayToSiteRelayString(systemRelay));
         }
 
-        private static string RelayToSiteRelayList(SiteRelay siteRelay)
+        private static string RelayToSiteRelayString(SiteRelay siteRelay)
         {
             return "site" + siteRelay.Site.SiteNumber + "/" + siteRelay.Name;
         }
 
-        private static string RelayToSiteRelayList(SystemRelay systemRelay)
+        private static string RelayToSiteRelayString(SystemRelay systemRelay)
         {
             return systemRelay.Name;
         }

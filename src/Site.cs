@@ -429,11 +429,11 @@ public class Site
             return;
         }
 
-        foreach (var kv in channelGroupConnectedToPin.Channels)
+        foreach (var channel in channelGroupConnectedToPin.Channels)
         {
-            foreach (Pin channelN in kv.Pins.Where(p => pinAndRelayNames.Contains(p.Name)))
+            foreach (Pin linkedPin in channel.Pins.Where(p => pinAndRelayNames.Contains(p.Name)))
             {
-                linkedSites.UnionWith(channelN.Sites);
+                linkedSites.UnionWith(linkedPin.Sites);
             }
         }
 
