@@ -97,10 +97,8 @@ public class ChannelGroupInformation
             var missingChannels = CreateChannelIdList(numberOfInstrumentChannels).Except(channelIds);
             foreach (var missingChannelId in missingChannels)
             {
-                string id = missingChannelId;
-
                 // A ChannelGroup is created for each missing channel so that all channels are initialized
-                mChannelGroupElements.Add(new ChannelGroupInformationElement(id, missingChannelId, numberOfInstrumentChannels));
+                mChannelGroupElements.Add(new ChannelGroupInformationElement(missingChannelId, missingChannelId, numberOfInstrumentChannels));
             }
         }
     }

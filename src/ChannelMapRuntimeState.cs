@@ -339,7 +339,7 @@ namespace NationalInstruments.PinMapFramework
                     && niMbInstrument.SupportsFPGAInstrument
                     && niMbInstrument.GetFPGAVIReference() is ulong fpgaViReference)
                 {
-                    mappings.Add(new FPGAVIReferenceMapping(niMbInstrument.Name, niMbInstrument.GetFPGAVIReference().Value, null));
+                    mappings.Add(new FPGAVIReferenceMapping(niMbInstrument.Name, fpgaViReference, null));
                 }
             }
             return mappings;

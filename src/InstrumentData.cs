@@ -141,9 +141,7 @@ namespace NationalInstruments.PinMapFramework
             }
             else
             {
-                var originalGroupName = dcPowerInstrument.OriginalGroupName;
-                var name = dcPowerInstrument.Name;
-                return string.Format(ErrorMessages.NoSessionSetDCPowerChannelGroupErrorMessage, originalGroupName, name);
+                return string.Format(ErrorMessages.NoSessionSetDCPowerChannelGroupErrorMessage, dcPowerInstrument.OriginalGroupName, dcPowerInstrument.Name);
             }
         }
 

@@ -19,8 +19,7 @@ public class InstrumentLibraryAccessor : IInstrumentLibraryAccessor
     /// </summary>
     public bool TryGetInstrument(string instrumentName, out InstrumentLib.IInstrument instrument)
     {
-        var toReturn = mInstruments.TryGetInstrument(instrumentName, out instrument);
-        return toReturn;
+        return mInstruments.TryGetInstrument(instrumentName, out instrument);
     }
 
     public InstrumentLib.Instrument CreateInstrument(string modelName, string instrumentName)

@@ -14,14 +14,12 @@ namespace NationalInstruments.PinMapFramework
     {
         public static void GetDeembeddingData(PinMapContext pinMapContext, out ulong[,]? sessionData, out string[,]? portLists, out string[,]? deembeddingFilePaths, out int[,]? deembeddingOrientations)
         {
-            var helper = new NIRFPMDutPinDeembeddingDataAccessorHelper(pinMapContext);
-            helper.GetRFPMDeembeddingData(out sessionData, out portLists, out deembeddingFilePaths, out deembeddingOrientations);
+            new NIRFPMDutPinDeembeddingDataAccessorHelper(pinMapContext).GetRFPMDeembeddingData(out sessionData, out portLists, out deembeddingFilePaths, out deembeddingOrientations);
         }
 
         public static void GetDeembeddingData(PinMapContext pinMapContext, out ulong[][]? sessionData, out string[][]? portLists, out string[][]? deembeddingFilePaths, out int[][]? deembeddingOrientations)
         {
-            var helper = new NIRFPMDutPinDeembeddingDataAccessorHelper(pinMapContext);
-            helper.GetRFPMDeembeddingData(out sessionData, out portLists, out deembeddingFilePaths, out deembeddingOrientations);
+            new NIRFPMDutPinDeembeddingDataAccessorHelper(pinMapContext).GetRFPMDeembeddingData(out sessionData, out portLists, out deembeddingFilePaths, out deembeddingOrientations);
         }
 
         private class NIRFPMDutPinDeembeddingDataAccessorHelper

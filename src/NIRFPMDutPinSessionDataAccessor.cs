@@ -204,8 +204,7 @@ namespace NationalInstruments.PinMapFramework
                 DUTPin pin;
                 string deembeddingFilePath;
                 int deembeddingOrientation;
-                var connection = GetConnectionForDUTPinName(mPinNames[0], site, out pin, out deembeddingFilePath, out deembeddingOrientation);
-                return connection.ChannelGroup;
+                return GetConnectionForDUTPinName(mPinNames[0], site, out pin, out deembeddingFilePath, out deembeddingOrientation).ChannelGroup;
             }
 
             private static ulong GetSessionDataForSite(ChannelGroup channelGroup)

@@ -49,8 +49,7 @@ namespace NationalInstruments.PinMapFramework
 
                 for (var pinIndex = 0; pinIndex < numPins; pinIndex++)
                 {
-                    var pinName = mPinNames[pinIndex];
-                    GetSessionDataForPin(pinName, pinIndex);
+                    GetSessionDataForPin(mPinNames[pinIndex], pinIndex);
                 }
             }
 

@@ -59,8 +59,7 @@ namespace NationalInstruments.PinMapFramework
                 pins.AddRange(dutPins);
             }
 
-            var tmpPins = systemPinNames.Select(channelMap.GetSystemPin);
-            pins.AddRange(tmpPins);
+            pins.AddRange(systemPinNames.Select(channelMap.GetSystemPin));
 
             return pins;
         }

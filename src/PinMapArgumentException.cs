@@ -54,7 +54,7 @@ namespace NationalInstruments.PinMapFramework
         {
             // The parameter name is added through the resource format only when one is set;
             // otherwise the base message is returned as is.
-            return string.IsNullOrEmpty(ParameterName) ? message : $"{string.Format(ErrorMessages.PinMapArgumentExceptionErrorMessage, ParameterName, message)}";
+            return string.IsNullOrEmpty(ParameterName) ? message : string.Format(ErrorMessages.PinMapArgumentExceptionErrorMessage, ParameterName, message);
         }
     }
 }

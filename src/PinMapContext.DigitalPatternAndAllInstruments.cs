@@ -569,8 +569,8 @@ namespace NationalInstruments.PinMapFramework
 
             // A null or empty task type matches every DAQmx task. Any other value matches only
             // tasks for which TaskHasTaskType is true.
-            var returnValueArrayFilter = string.IsNullOrEmpty(taskType) ?
-                (Func<Instrument, bool>) ((task) => true) : (Func<Instrument, bool>) ((task) => TaskHasTaskType(taskType, task));
+            Func<Instrument, bool> returnValueArrayFilter = string.IsNullOrEmpty(taskType) ?
+                (task) => true : (task) => TaskHasTaskType(taskType, task);
 
             InternalGetAllInstrumentDefinitions("niDAQmx", out taskNames, out channelGroupIds, out channelLists, returnValueArrayFilter);
             return taskNames;

@@ -642,8 +642,7 @@ namespace NationalInstruments.PinMapFramework
             for (var channelIndex = 0; channelIndex < channels.Count; channelIndex++)
             {
                 var channel = channels[channelIndex];
-                var channelPinIndex = GetChannelIndexWithSameDataForAllSites(actualPinNames, channelsConnectedToPinsInThisPinQueryContext, channel);
-                channelPinIndexes[channelIndex] = channelPinIndex;
+                channelPinIndexes[channelIndex] = GetChannelIndexWithSameDataForAllSites(actualPinNames, channelsConnectedToPinsInThisPinQueryContext, channel);
             }
         }
 

@@ -130,11 +130,10 @@ namespace NationalInstruments.PinMapFramework
                 new AlarmInfo(alarmSession, alarmNames, alarmSessions) : null;
             // Single-channel instruments are registered under an empty channel group id, so null
             // is mapped to the same key.
-            var cid = channelId ?? ""; // convert null into an empty string
             InternalSetSessionDataWithErrorProvider(
                 instrumentTypeId: "niDCPower",
                 instrumentName: instrumentName,
-                channelGroupId: cid,
+                channelGroupId: channelId ?? "",
                 sessionData: session,
                 channelGroupMissingExceptionProvider: CreateInvalidChannelInInstrumentException,
                 channelGroupNotInContextExceptionProvider: CreateChannelNotInContextException,
@@ -168,7 +167,7 @@ namespace NationalInstruments.PinMapFramework
             // configuration not to be in DC Power Legacy Mode. The resource string is passed as
             // the instrument name with a null channel, which becomes the empty channel group.
             ValidateDCPowerLegacyMode(false);
-            SetNIDCPowerSession(resourceString, (string)null, session, alarmNames, alarmSession);
+            SetNIDCPowerSession(resourceString, null, session, alarmNames, alarmSession);
         }
 
         /// <inheritdoc/>

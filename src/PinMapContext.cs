@@ -935,7 +935,7 @@ namespace NationalInstruments.PinMapFramework
          // cast to NISwitchRelayAction without range checks.
          var switchRelayActions = switchRelayActionsAsIntegerArray == null
              ? null
-             : System.Array.ConvertAll(switchRelayActionsAsIntegerArray, x => (NISwitchRelayAction)x).ToArray();
+             : System.Array.ConvertAll(switchRelayActionsAsIntegerArray, x => (NISwitchRelayAction)x);
          GetRelayDriverSessionsFromRelays(relayNames, switchRelayActions, out sessionsForRelaysInOpenState, out niSwitchRelayNamesForRelaysInOpenState, out sessionsForRelaysInClosedState, out niSwitchRelayNamesForRelaysInClosedState);
       }
 

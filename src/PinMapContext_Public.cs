@@ -1420,12 +1420,11 @@ namespace NationalInstruments.PinMapFramework
             foreach (ChannelGroup instrument in instrumentOrder)
             {
                 var channelToMeasurement = new Dictionary<Channel, T>();
-                List<Pin> pinList = pinMap[instrument];
                 // The column index starts at 0 for each group. Without this reset, the second
                 // group would read past the width that its own channels need.
                 var index2 = 0;
 
-                foreach (Pin pin in pinList)
+                foreach (Pin pin in pinMap[instrument])
                 {
                     // Only the sites shared by the pin and this context get a publish. As in the
                     // flat form, the value is still taken even when none of them match.
@@ -1465,9 +1464,8 @@ namespace NationalInstruments.PinMapFramework
             foreach (ChannelGroup instrument in instrumentOrder)
             {
                 var channelToMeasurement = new Dictionary<Channel, T>();
-                List<Pin> pinList = pinMap[instrument];
                 var index2 = 0;
-                foreach (Pin pin in pinList)
+                foreach (Pin pin in pinMap[instrument])
                 {
                     var matchingSiteNumbers = pin.Sites.Select(x => x.SiteNumber).Intersect(Sites.Select(x => x.SiteNumber));
                     if (!channelToMeasurement.TryGetValue(pin.Channel, out var measurement))

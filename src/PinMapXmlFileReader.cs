@@ -962,8 +962,7 @@ namespace NationalInstruments.PinMapFramework
                 var channelGroupNodes = instrumentNode.SelectNodes("./pm:ChannelGroup", mNamespaceManager);
                 foreach (XmlNode channelGroupNode in channelGroupNodes)
                 {
-                    string typeId = instrumentTypeId;
-                    var newChannelGroup = objectCreator.CreateChannelGroup(newinstrument, typeId, channelGroupNode.Attributes["id"].Value);
+                    var newChannelGroup = objectCreator.CreateChannelGroup(newinstrument, instrumentTypeId, channelGroupNode.Attributes["id"].Value);
                     newinstrument.AddChannelGroup(newChannelGroup);
 
                     var innerChannelNodes = channelGroupNode.SelectNodes("./pm:Channel", mNamespaceManager);

@@ -181,8 +181,7 @@ namespace NationalInstruments.PinMapFramework
                     // found for the name is used.
                     if (InstrumentTypeId == null || InstrumentTypeId == SpecialAnyInstrumentTypeId)
                     {
-                        ICollection<DUTPin> dutPins = site.GetDUTPins(pinName);
-                        AddPin(dutPins.First());
+                        AddPin(site.GetDUTPins(pinName).First());
                     }
                     else
                     {
@@ -325,9 +324,8 @@ namespace NationalInstruments.PinMapFramework
             out int[][] deembeddingOrientations)
         {
             var numberOfChannelGroups = NumberOfChannelGroups;
-            // These lengths equal numberOfChannelGroups, read from the same property.
-            deembeddingFilePaths = new string[NumberOfChannelGroups][];
-            deembeddingOrientations = new int[NumberOfChannelGroups][];
+            deembeddingFilePaths = new string[numberOfChannelGroups][];
+            deembeddingOrientations = new int[numberOfChannelGroups][];
             
             for (int i = 0; i < numberOfChannelGroups; ++i)
             {
@@ -578,8 +576,6 @@ namespace NationalInstruments.PinMapFramework
             var instrumentSiteMap = new Dictionary<Instrument, Dictionary<int, uint>>();
             instrumentOrder = new List<Instrument>();
 
-            var channelGroupData = mChannelGroupToPinListMap;
-            
             foreach (var channelGroup in mChannelGroupOrder)
             {
                 // Several channel groups can share one instrument. The dictionary merges their
@@ -592,14 +588,14 @@ namespace NationalInstruments.PinMapFramework
                     instrumentSiteMap.Add(instrument, new Dictionary<int, uint>());
                     foreach (var sitenumber in SiteNumbers)
                     {
-                        instrumentSiteMap[instrument].Add(sitenumber, (uint) 0);
+                        instrumentSiteMap[instrument].Add(sitenumber, 0);
                     }
 
                     instrumentOrder.Add(instrument);
                 }
 
                 // get all the pins in the channel group, and calculate the site mask
-                foreach (var pin in channelGroupData[channelGroup])
+                foreach (var pin in mChannelGroupToPinListMap[channelGroup])
                 {
                     // Each pin in this list belongs to exactly one site, so the mask is keyed by
                     // its first site. A site outside SiteNumbers would not be in the dictionary

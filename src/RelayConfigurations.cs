@@ -60,7 +60,7 @@ namespace NationalInstruments.PinMapFramework
         public RelayConfiguration GetRelayConfiguration(string relayConfigurationName)
         {
             // A null name gives null instead of a dictionary exception.
-            return (relayConfigurationName != null && mRelayConfigurationsDictionary.TryGetValue(relayConfigurationName, out RelayConfiguration relayConfig)) ? relayConfig as RelayConfiguration : null;
+            return (relayConfigurationName != null && mRelayConfigurationsDictionary.TryGetValue(relayConfigurationName, out RelayConfiguration relayConfig)) ? relayConfig : null;
         }
         #endregion Methods
     }

@@ -66,15 +66,13 @@ namespace NationalInstruments.PinMapFramework
             {
                 foreach (string relayName in mSiteRelayNames)
                 {
-                    SiteRelay relay = site.GetSiteRelay(relayName);
-                    AddRelay(relay);
+                    AddRelay(site.GetSiteRelay(relayName));
                 }
             }
 
             foreach (string relayName in mSystemRelayNames)
             {
-                SystemRelay relay = mPinMapContext.State.ChannelMap.GetSystemRelay(relayName);
-                AddRelay(relay);
+                AddRelay(mPinMapContext.State.ChannelMap.GetSystemRelay(relayName));
             }
 
             // Must follow all AddRelay calls; the unique lists are computed once and not

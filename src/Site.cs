@@ -194,13 +194,7 @@ public class Site
             return dutPins.First();
         }
 
-        SystemPin? systemPin = GetSystemPin(pinName);
-        if (systemPin != null)
-        {
-            return systemPin;
-        }
-
-        return null;
+        return GetSystemPin(pinName);
     }
 
     /// <summary>
@@ -265,9 +259,7 @@ public class Site
             return relay;
         }
 
-        relay = GetSystemRelay(relayName);
-
-        return relay;
+        return GetSystemRelay(relayName);
     }
 
     /// <summary>
