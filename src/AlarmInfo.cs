@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace NationalInstruments.PinMapFramework;
 
-/// <summary> Describes the SwitchExec driver session. </summary>
+/// <summary> Describes an alarm session, its alarm names and the driver-session-to-alarm-session map. </summary>
 [Serializable]
 public class AlarmInfo
 {

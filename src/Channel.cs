@@ -89,10 +89,10 @@ namespace NationalInstruments.PinMapFramework
         #region Public Methods
 
         /// <summary>
-        /// Returns whether or not this channel has the specified capabilityField.
+        /// Returns whether or not this channel has the specified capability.
         /// </summary>
         /// <param name="capability">The capability.</param>
-        /// <returns>True if this channel has the specified capabilityField.</returns>
+        /// <returns>True if this channel has the specified capability.</returns>
         public virtual bool HasCapability(string capability)
         {
             // A null or empty capability counts as present on every channel.

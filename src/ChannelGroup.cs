@@ -45,7 +45,7 @@ public class ChannelGroup
     /// <summary> Sets the driver session for the given type. </summary>
     /// <param name="typeId"> The type to set the driver session for. </param>
     /// <param name="session"> The driver session. </param>
-    /// <param name="alarmInfo"> The SwitchExec driver session. </param>
+    /// <param name="alarmInfo"> The alarm information registered with the session. </param>
     public virtual void SetDriverSession(string typeId, object session, AlarmInfo alarmInfo)
     {
         // Must run before the support check, or a group with the custom model-based type would

@@ -64,9 +64,9 @@ namespace NationalInstruments.PinMapFramework
         }
 
         /// <summary>
-        /// Generates ScaleMx driver Task objects and channel lists.
+        /// Generates DAQmx driver Task objects and channel lists.
         /// </summary>
-        /// <param name="tasks">Array of ScaleMx Task objects.</param>
+        /// <param name="tasks">Array of DAQmx Task objects.</param>
         /// <param name="channelLists">Associated DAQmx channel names for each <paramref name="tasks" /> by index. Pins not present in this <see cref="PinQueryData" />
         /// are represented in the channel list string by empty space.</param>
         public void GenerateDriverTaskData(out object[] tasks, out string[] channelLists)

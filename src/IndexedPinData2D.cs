@@ -7,7 +7,7 @@ namespace NationalInstruments.PinMapFramework
     /// <summary>
     /// Encapsulates a 2D array of pin data.
     /// </summary>
-    /// <typeparam name="T">The data type returned by the pin data in the jagged array. For example, digital pattern instrument returns NIDigitalPinState.</typeparam>
+    /// <typeparam name="T">The data type returned by the pin data in the 2D array. For example, digital pattern instrument returns NIDigitalPinState.</typeparam>
     public class IndexedPinData2D<T> : IIndexedPinData<T>
     {
         private readonly T[,] mPinData;
@@ -26,7 +26,7 @@ namespace NationalInstruments.PinMapFramework
         }
 
         /// <summary>
-        /// Indicates the number of pins in the jagged 2D array.
+        /// Indicates the number of pins in the 2D array.
         /// </summary>
         public int NumberOfPins { get; }
 

@@ -5,7 +5,7 @@ namespace NationalInstruments.PinMapFramework
     internal class NIDmmSessionMapping : InstrumentNameAndSessionMapping
     {
         /// <summary>
-        /// Registers the session under the "niDMM" type with an empty direction argument, matching
+        /// Registers the session under the "niDMM" type with an empty channel group id, matching
         /// the RFPM and FGen mappings.
         /// </summary>
         public NIDmmSessionMapping(string instrumentName, ulong session, AlarmInfo alarmInfo) : base(instrumentName, session, alarmInfo) { }

@@ -5,7 +5,7 @@ namespace NationalInstruments.PinMapFramework
     internal class NIFGenSessionMapping : InstrumentNameAndSessionMapping
     {
         /// <summary>
-        /// Registers the session under the "niFGen" type with an empty direction argument, matching
+        /// Registers the session under the "niFGen" type with an empty channel group id, matching
         /// the RFPM and DMM mappings.
         /// </summary>
         public NIFGenSessionMapping(string instrumentName, ulong session, AlarmInfo alarmInfo) : base(instrumentName, session, alarmInfo) { }

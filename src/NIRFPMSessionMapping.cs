@@ -5,8 +5,8 @@ namespace NationalInstruments.PinMapFramework
     internal class NIRFPMSessionMapping : InstrumentNameAndSessionMapping
     {
         /// <summary>
-        /// Registers the session under the "niRFPM" type with an empty direction argument, as the
-        /// meter and generator mappings also do.
+        /// Registers the session under the "niRFPM" type with an empty channel group id, as the
+        /// DMM and FGen mappings also do.
         /// </summary>
         public NIRFPMSessionMapping(string instrumentName, ulong session, AlarmInfo alarmInfo) : base(instrumentName, session, alarmInfo) { }
         public override void ApplyToChannelMap(ChannelMap channelMap)

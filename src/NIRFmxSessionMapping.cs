@@ -5,8 +5,8 @@ namespace NationalInstruments.PinMapFramework
     internal class NIRFmxSessionMapping : InstrumentNameAndSessionMapping
     {
         /// <summary>
-        /// Registers the session under the "niRFmx" type with "In" as the direction argument, the
-        /// only mapping here that passes "In".
+        /// Registers the session under the "niRFmx" type with "In" as the channel group id, as
+        /// the RFSA mapping also does.
         /// </summary>
         public NIRFmxSessionMapping(string instrumentName, ulong session, AlarmInfo alarmInfo) : base(instrumentName, session, alarmInfo) { }
         public override void ApplyToChannelMap(ChannelMap channelMap)

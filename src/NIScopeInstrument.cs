@@ -25,12 +25,12 @@ namespace NationalInstruments.PinMapFramework
         public override string Description => ErrorMessages.InstrumentDescriptionScope;
 
         /// <summary>
-        /// The name of niScope instrument
+        /// A string that represents the group name used to import this instrument.
         /// </summary>
         public string GroupName { get; }
 
         /// <summary>
-        /// The name of niScope instrument before renaming
+        /// Gets and sets the original group name.
         /// </summary>
         public string OriginalGroupName { get; set; }
 
@@ -39,7 +39,7 @@ namespace NationalInstruments.PinMapFramework
         /// </summary>
         /// <param name="instrumentName">The name of the instrument.</param>
         /// <param name="numberOfChannels">The number of niScope channels.</param>
-        /// <param name="groupName">The name of the instrument.</param>
+        /// <param name="groupName">The group name of the instrument.</param>
         internal NIScopeInstrument(string instrumentName, int numberOfChannels, string groupName)
             : this(instrumentName, numberOfChannels, groupName, new DefaultObjectCreator())
         { }
@@ -49,7 +49,7 @@ namespace NationalInstruments.PinMapFramework
         /// </summary>
         /// <param name="instrumentName">The name of the instrument.</param>
         /// <param name="numberOfChannels">The number of niScope channels.</param>
-        /// <param name="groupName">The name of the instrument.</param>
+        /// <param name="groupName">The group name of the instrument.</param>
         /// <param name="objectCreator">The pin map object creator.</param>
         internal NIScopeInstrument(string instrumentName, int numberOfChannels, string groupName, IPinMapObjectCreator objectCreator) : base(instrumentName)
         {

@@ -3,7 +3,7 @@ using NationalInstruments.PinMapFramework.Properties;
 namespace NationalInstruments.PinMapFramework
 {
     /// <summary>
-    /// Defines the <see cref="PinMapArgumentException"/> object.  This is the base class of a PinMapException exception.
+    /// Defines the <see cref="PinMapArgumentException"/> object.  This is a PinMapException that names the invalid parameter.
     /// </summary>
     public class PinMapArgumentException : PinMapException
     {

@@ -6,8 +6,8 @@ using NationalInstruments.PinMapFramework.Properties;
 namespace NationalInstruments.PinMapFramework
 {
   /// <summary>
-  /// PinMapContext is the entry point into PinMaps. You should load instruments using InstrumentManager, get a Site object
-  /// based on those instruments, and get a PinMapContext using Site.GetPinMapContext().
+  /// PinMapContext is the entry point into PinMaps. Create one with CreatePinMapContext, and get a context for fewer
+  /// sites with GetPinMapContextWithSites.
   /// </summary>
   public partial class PinMapContext : IPinMapContext
   {

@@ -108,8 +108,8 @@ namespace NationalInstruments.PinMapFramework
         /// <param name="session">Session number for the NIDigitalPattern instrument</param>
         public void SetNIDigitalPatternSession(string instrumentName, ulong session)
         {
-            // The empty string and null are passed through as the channel group id and extra data
-            // for this instrument type. An instrument name that is not in this context throws the
+            // The empty string is the channel group id, and no channel-group-missing exception
+            // provider is passed for this instrument type. An instrument name that is not in this context throws the
             // exception made by CreateInstrumentNotInContextException.
             InternalSetSessionDataWithErrorProvider("niDigitalPattern", instrumentName, "", session, null, CreateInstrumentNotInContextException);
         }
@@ -286,8 +286,8 @@ namespace NationalInstruments.PinMapFramework
 
         /// <summary>
         /// Walks every (channel group, position in group) pair and hands it to the copier together
-        /// with the site index it maps to. The copier decides how data moves for each layout. A
-        /// site listed under several groups is written once per group, so the last group wins.
+        /// with the site index it maps to. The copier decides how data moves for each layout, and
+        /// merges the data of a site listed under several groups.
         /// </summary>
         private static void PerInstrumentToPerSiteData(IPerInstrumentToPerSiteDataCopier dataCopier, NIDigitalPatternPinQueryData pinQueryData)
         {
@@ -432,7 +432,7 @@ namespace NationalInstruments.PinMapFramework
         /// <summary>
         /// Returns an array of the names of the NIHSDIO instruments configured for this context.
         /// </summary>
-        /// <returns>An array of NIHSDIO task names</returns>
+        /// <returns>An array of NIHSDIO instrument names</returns>
         public string[] GetNIHSDIOInstrumentNames()
         {
             return InternalGetAllInstrumentNames("niHSDIO");
@@ -443,7 +443,7 @@ namespace NationalInstruments.PinMapFramework
         /// <summary>
         /// Returns an array of the names of the NIRFSA instruments configured for this context.
         /// </summary>
-        /// <returns>An array of NIRFSA task names</returns>
+        /// <returns>An array of NIRFSA instrument names</returns>
         public string[] GetNIRFSAInstrumentNames()
         {
             return InternalGetAllInstrumentNames("niRFSA");
@@ -465,7 +465,7 @@ namespace NationalInstruments.PinMapFramework
         /// <summary>
         /// Returns an array of the names of the NIRFSG instruments configured for this context.
         /// </summary>
-        /// <returns>An array of NIRFSG task names</returns>
+        /// <returns>An array of NIRFSG instrument names</returns>
         public string[] GetNIRFSGInstrumentNames()
         {
             return InternalGetAllInstrumentNames("niRFSG");

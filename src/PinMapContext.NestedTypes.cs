@@ -6,20 +6,7 @@ using System.Linq;
 namespace NationalInstruments.PinMapFramework;
 
 /// <summary>
-/// Defines the primary logical device under test (DUT) model in the PinMap Framework. The PinMap Framework uses pin, channel, channel group,
-/// instrument, and site names to define the relationships between DUT pins, instrument channels, and sites. It uses these names to speed up
-/// some searches, but only if the names follow a known pattern. Pin names have the format of $Instrument\Channel@LocationInDUTSocket, or
-/// $SitePrefix\%add_to_prefix\PPMU@LocationInDUTSocket. To improve the speed of pin related queries, instrument and channel names need to start
-/// with the same three symbols as listed Channel@ section of a pin name that the channel is connected to. Names containing only system pins have
-/// the form of $Instrument\Channel, where the Channel name starts with the same three symbols as the Instrument name. Non conforming names will
-/// still work, but queries based on naming might be slower. Similar to pins, channel group and site names also follow a fixed pattern:
-/// $ChannelGroupName\Instrument or $SitePrefix\%add_to_prefix. The instrument name referred to in the channel group name needs to match the instrument name in the
-/// channel names. Names violating this rule are invalid and require a special switch in the PinMap import process. Example:
-/// Names conforming to PinMap spec: PXI4/ChComplex0/C0@SocketDirection_DUT_Up/left/1. Name of instrument that manages the channel group: PXI4.
-/// Names of channels in the channel group: PXI4/ChComplex0/C0 where PXI4 matches the instrument name. Names violating PinMap spec:
-/// PXI4/ChComplex0/channel0@SocketDirection_DUT_Up/left/1. This violation requires the name conversion logic to be disabled during PinMap import
-/// since the channel name no longer startswith the instrument name and channel name start characters. Site prefix with one site: Site_0/1/1,
-/// Site_0/1/2, Site_0/1/3, Site_0/1/4
+/// Holds the nested helper types of PinMapContext.
 /// </summary>
 public partial class PinMapContext : IPinMapContext
 {

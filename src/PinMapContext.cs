@@ -283,8 +283,7 @@ namespace NationalInstruments.PinMapFramework
       /// </summary>
       /// <param name="siteNumbers">An array of site numbers.</param>
       /// <returns>
-      /// An array of IPinMapContext objects and
-      /// each object has an individual site site in SiteNumbers.
+      /// One IPinMapContext object that holds the specified sites.
       /// </returns>
       public IPinMapContext GetPinMapContextWithSites(int[] siteNumbers)
       {
@@ -880,7 +879,7 @@ namespace NationalInstruments.PinMapFramework
       /// Given a relay configuration name, separates relays in open and closed states and provides this
       /// data in the form of arrays that contain open and closed sessions, relay names for open and closed
       /// relays, and relay actions to close or open the relay.  A relay that should be opened gets a NISwitchRelayAction
-      /// value of 0. A relay that should be closed gets a relay1Action value of 1. Always returns four non-null arrays.
+      /// value of 0. A relay that should be closed gets a NISwitchRelayAction value of 1. Always returns four non-null arrays.
       /// </summary>
       /// <param name="configurationName">Name of relay configuration.</param>
       /// <param name="sessionsForRelaysInOpenState">An array containing the session id corresponding to each relay that should be opened. The

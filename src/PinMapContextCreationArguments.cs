@@ -9,8 +9,7 @@ namespace NationalInstruments.PinMapFramework
     /// The MeasurementPublisher will, by default, print all measurement results to Standard Out.
     /// You can override this by creating and providing your own derived type of MeasurementPublisherBase
     /// and overriding MeasurementPublisherBase's methods to do whatever you want.<br/><br/>
-    /// The Specs will, by default, read all the data it needs from the files present in the SpecsConfiguration folder
-    /// (one directory up from the directory containing the code module using the PinMap Framework).
+    /// The Specs will, by default, be an EmptySpecsAccessor, which holds no specs.
     /// You can override this method by creating and providing your own derived type of SpecsAccessorBase
     /// and overriding SpecsAccessorBase's methods to return whatever data you want.<br/><br/>
     /// Usually you will want to construct the PinMapContextCreationArguments instance via its member initializer
@@ -32,7 +31,7 @@ namespace NationalInstruments.PinMapFramework
     /// <seealso cref="_Examples_Csv_Specs_Create_From_Model">Creating Specs from Csv for the Vanilla PinMapContext</seealso>
     /// <seealso cref="_Examples_Customize_The_Pin_Map">Customizing the PinMap</seealso>
     /// <seealso cref="_Examples_Customize_The_Specs">Customizing the Specifications for the DUT</seealso>
-    /// <seealso cref="_Examples_Interact_With_External_Programs">Interacting with Non TheStand Test Programs</seealso>
+    /// <seealso cref="_Examples_Interact_With_External_Programs">Interacting with Non TestStand Test Programs</seealso>
     /// </example>
     public class PinMapContextCreationArguments
     {
@@ -51,7 +50,7 @@ namespace NationalInstruments.PinMapFramework
         public IEnumerable<string>? PinNames { get; set; }
 
         /// <summary>
-        /// Gets or sets the enumeration of Relay names, which are names of user-defined groups of Pin names.
+        /// Gets or sets the enumeration of the site relay and system relay names to use.
         /// <br/><br/>
         /// <b>This member is optional and will default to null.</b>
         /// </summary>
@@ -60,7 +59,7 @@ namespace NationalInstruments.PinMapFramework
         /// <summary>
         /// Gets or sets an instance of a fully instantiated MeasurementPublisherBase derived type
         /// capable of publishing <see cref="IPinMapMeasurement">IPinMapMeasurements</see>.<br/><br/>
-        /// <b>This member is optional and will default to a MeasurementPublisher that publishes results in Json.</b><br/><br/>
+        /// <b>This member is optional and will default to an EmptyMeasurementPublisher that prints each result to Standard Out.</b><br/><br/>
         /// See the <see href="HowTo.html#_Examples_Integrate_With_VIPM">How To Doc</see> if you want to customize the format of the MeasurementPublisher.
         /// </summary>
         public MeasurementPublisherBase? MeasurementPublisher { get; set; }
@@ -69,16 +68,15 @@ namespace NationalInstruments.PinMapFramework
         /// Gets or sets an instance of a fully instantiated SpecsAccessorBase derived type
         /// capable of supplying Pin Map Specs and Pin Map Measurement Unit Specs
         /// to the PinMapContext.<br/><br/>
-        /// <b>This member is optional and will default to an instance of a SpecsAccessorForSpecFolderInstance which
-        /// relies on the presence of specially formatted spec files in your project or you can print directly to a Json format.</b><br/><br/>
+        /// <b>This member is optional and will default to an instance of an EmptySpecsAccessor, which holds no specs.</b><br/><br/>
         /// See the <see href="HowTo.html#_Examples_Customize_The_Specs">How To Doc</see> if you want to customize the Spec file format.
         /// </summary>
         public SpecsAccessorBase? Specs { get; set; }
 
         /// <summary>
-        /// Gets or sets an instance of a fully instantiated DigitalPatternProjectFilesBaseerived type
+        /// Gets or sets an instance of a fully instantiated DigitalPatternProjectFilesBase derived type
         /// capable of supplying the paths to all Digital Pattern Instrument projects the system is aware of on disk.<br/><br/>
-        /// <b>This member is optional and will default to an instance of a DigitalPatternProjectFilesWithFullPathsProvided which
+        /// <b>This member is optional and will default to an instance of an EmptyDigitalPatternProjectFiles which
         /// supplies an empty enumeration of paths.</b>
         /// </summary>
         public DigitalPatternProjectFilesBase? DigitalPatternProjectFiles { get; set; }
@@ -93,7 +91,7 @@ namespace NationalInstruments.PinMapFramework
         public bool OfflineMode { get; set; }
 
         /// <summary>
-        /// Gets or sets a Boolean indicating that the code module using PinMap is running out of the LVDT.<br/><br/>
+        /// Gets or sets a Boolean indicating that the code module using PinMap is running in the LabVIEW development system.<br/><br/>
         /// <b>This member is optional and will default to false.</b>
         /// </summary>
         public bool ExecutingCodeModuleInLabViewDevelopmentSystem { get; set; }

@@ -1212,7 +1212,7 @@ namespace NationalInstruments.PinMapFramework
         /// Gets perpin signal data published from system, in Boolean.
         /// </summary>
         /// <param name="pin">
-        /// The hardware pin for which the history RAM/Cycle information is being published.
+        /// The pin whose input data is read.
         /// </param>
         /// <param name="inputDataId">
         /// The group of measurements to use to return data.
@@ -1229,7 +1229,7 @@ namespace NationalInstruments.PinMapFramework
         /// Gets per-pin signal data published from system, in double.
         /// </summary>
         /// <param name="pin">
-        /// The hardware pin for which the history RAM/Cycle information is being published.
+        /// The pin whose input data is read.
         /// </param>
         /// <param name="inputDataId">
         /// The group of measurements to use to return data.
@@ -1246,7 +1246,7 @@ namespace NationalInstruments.PinMapFramework
         /// Gets per-pin signal data published from system, in string.
         /// </summary>
         /// <param name="pin">
-        /// The hardware pin for which the history RAM/Cycle information is being published.
+        /// The pin whose input data is read.
         /// </param>
         /// <param name="inputDataId">
         /// The group of measurements to use to return data.
