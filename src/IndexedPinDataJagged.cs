@@ -36,7 +36,7 @@ namespace NationalInstruments.PinMapFramework
         public int DataSize { get; }
 
         /// <summary>
-        /// Returns all the informtion for one pin in the jagged 2D array.
+        /// Returns all the information for one pin in the jagged 2D array.
         /// </summary>
         public IList<T> GetPinData(int pinIndex)
         {

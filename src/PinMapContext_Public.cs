@@ -1415,14 +1415,14 @@ namespace NationalInstruments.PinMapFramework
             pinData.VerifyMeasurementDataDimension(measurements, false);
             Dictionary<ChannelGroup, List<Pin>> pinMap;
             List<ChannelGroup> instrumentOrder = pinData.GetInstrumentOrder(out pinMap);
-            var index1 = 0;
+            var rowIndex = 0;
 
             foreach (ChannelGroup instrument in instrumentOrder)
             {
                 var channelToMeasurement = new Dictionary<Channel, T>();
                 // The column index starts at 0 for each group. Without this reset, the second
                 // group would read past the width that its own channels need.
-                var index2 = 0;
+                var columnIndex = 0;
 
                 foreach (Pin pin in pinMap[instrument])
                 {
@@ -1430,10 +1430,10 @@ namespace NationalInstruments.PinMapFramework
                     // flat form, the value is still taken even when none of them match.
                     var matchingSiteNumbers = pin.Sites.Select(x => x.SiteNumber).Intersect(Sites.Select(x => x.SiteNumber));
                     // A channel already seen in this group reuses its cell. Only a new channel
-                    // moves index2 forward, so the columns count channels, not pins.
+                    // moves columnIndex forward, so the columns count channels, not pins.
                     if (!channelToMeasurement.TryGetValue(pin.Channel, out var measurement))
                     {
-                        measurement = measurements[index1, index2++];
+                        measurement = measurements[rowIndex, columnIndex++];
                         channelToMeasurement[pin.Channel] = measurement;
                     }
 
@@ -1444,7 +1444,7 @@ namespace NationalInstruments.PinMapFramework
                 }
                 // The row moves forward once per channel group, even when the group took no
                 // values.
-                index1++;
+                rowIndex++;
             }
         }
 
@@ -1460,11 +1460,11 @@ namespace NationalInstruments.PinMapFramework
             pinData.VerifyMeasurementDataDimension(measurements, false);
             Dictionary<ChannelGroup, List<Pin>> pinMap;
             List<ChannelGroup> instrumentOrder = pinData.GetInstrumentOrder(out pinMap);
-            var index1 = 0;
+            var rowIndex = 0;
             foreach (ChannelGroup instrument in instrumentOrder)
             {
                 var channelToMeasurement = new Dictionary<Channel, T>();
-                var index2 = 0;
+                var columnIndex = 0;
                 foreach (Pin pin in pinMap[instrument])
                 {
                     var matchingSiteNumbers = pin.Sites.Select(x => x.SiteNumber).Intersect(Sites.Select(x => x.SiteNumber));
@@ -1472,7 +1472,7 @@ namespace NationalInstruments.PinMapFramework
                     {
                         // The row comes from the group position and the column from the count of
                         // distinct channels so far in the group.
-                        measurement = measurements[index1][index2++];
+                        measurement = measurements[rowIndex][columnIndex++];
                         channelToMeasurement[pin.Channel] = measurement;
                     }
 
@@ -1481,7 +1481,7 @@ namespace NationalInstruments.PinMapFramework
                         publishAction(siteNumber, pin.Name, publishedDataId, measurement);
                     }
                 }
-                index1++;
+                rowIndex++;
             }
         }
 
