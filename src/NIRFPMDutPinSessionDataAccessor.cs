@@ -4,9 +4,9 @@ using System.Collections.Generic;
 namespace NationalInstruments.PinMapFramework
 {
     /// <summary>
-    /// Builds the per-site and per-site-per-pin arrays of DUT pins passed to niRFPM Configure DUT Connection
-    /// Information 2D. Both overloads share one helper and differ only in whether the 2D outputs
-    /// are rectangular or jagged.
+    /// Builds the per-site and per-site-per-pin arrays of DUT pins passed to niRFPM Configure DUT
+    /// Connection Information 2D. Both overloads share one helper and differ only in whether the 2D
+    /// outputs are rectangular or jagged.
     /// </summary>
     internal static class NIRFPMDutPinSessionDataAccessor
     {

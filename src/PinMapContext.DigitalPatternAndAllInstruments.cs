@@ -109,8 +109,8 @@ namespace NationalInstruments.PinMapFramework
         public void SetNIDigitalPatternSession(string instrumentName, ulong session)
         {
             // The empty string is the channel group id, and no channel-group-missing exception
-            // provider is passed for this instrument type. An instrument name that is not in this context throws the
-            // exception made by CreateInstrumentNotInContextException.
+            // provider is passed for this instrument type. An instrument name that is not in this
+            // context throws the exception made by CreateInstrumentNotInContextException.
             InternalSetSessionDataWithErrorProvider("niDigitalPattern", instrumentName, "", session, null, CreateInstrumentNotInContextException);
         }
 
